@@ -1,0 +1,14 @@
+namespace TallaRen
+{
+	public class TallaRenUrl
+	{
+		public static IHost createHost(string HostJsonString)
+		{
+			if (string.IsNullOrEmpty(HostJsonString))
+			{
+				return null;
+			}
+			return new OnlineHost(HostJsonString);
+		}
+	}
+}
