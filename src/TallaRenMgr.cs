@@ -83,6 +83,25 @@ public class TallaRenMgr : MonoBehaviour
 
 	public delegate void ImgCallback(ref Sprite sprite);
 
+	public enum GameAction
+	{
+		Ready,
+		CancelReady,
+		GameStart,
+		GameFinished
+	}
+
+	public enum PeerAction
+	{
+		Ready,
+		CancelReady
+	}
+
+	public enum ResponseType
+	{
+		Success
+	}
+
 	[Serializable]
 	public class RaceData
 	{
@@ -224,7 +243,7 @@ public class TallaRenMgr : MonoBehaviour
 	{
 		TallaRenMgr.instance = this;
 		this.MatVSEngineInit();
-		Object.DontDestroyOnLoad(base.gameObject);
+		DontDestroyOnLoad(base.gameObject);
 	}
 
 	private void Update()
