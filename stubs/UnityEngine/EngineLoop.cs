@@ -35,6 +35,21 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        // Destroys the whole scene and drops tweens, coroutines and input (for tests that start over).
+        public static void Reset()
+        {
+            foreach (GameObject g in Scene.Roots()) Scene.DestroyNow(g);
+            Scene.EndOfFrame();
+            DG.Tweening.DOTween.KillAll();
+            Coroutines.Clear();
+            Input.EndFrame();
+            Input.Release();
+            Input.EndFrame();
+            Time.timeScale = 1;
+            QuitRequested = false;
+            EventSystem.current = new EventSystem();
+        }
+
         public static void Run(float seconds)
         {
             int n = (int)Math.Ceiling(seconds / Step - 1e-4);
