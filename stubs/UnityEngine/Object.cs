@@ -133,11 +133,13 @@ namespace UnityEngine
             Collect(transform, includeInactive, l);
             return l.ToArray();
         }
+        // The object called on is searched even when inactive (the first commit relies on it);
+        // below it, inactive objects are skipped unless includeInactive.
         static void Collect<T>(Transform t, bool inactive, List<T> l)
         {
-            if (!inactive && !t.gameObject.activeInHierarchy) return;
             l.AddRange(t.gameObject.GetComponents<T>());
-            foreach (Transform c in t.children.ToArray()) Collect(c, inactive, l);
+            foreach (Transform c in t.children.ToArray())
+                if (inactive || c.gameObject.selfActive) Collect(c, inactive, l);
         }
         public T GetComponentInParent<T>()
         {
