@@ -66,9 +66,10 @@ namespace UnityEngine
                 Type[] all;
                 try { all = a.GetTypes(); } catch (ReflectionTypeLoadException e) { all = e.Types.Where(x => x != null).ToArray(); }
                 foreach (Type x in all)
-                    if (x.Name == name && typeof(Component).IsAssignableFrom(x) && (t == null || x.Assembly == Assembly.GetEntryAssembly())) t = x;
+                    if (x.Name == name && typeof(Component).IsAssignableFrom(x) && (t == null || x.Assembly != typeof(Object).Assembly)) t = x;
             }
-            return types[name] = t;
+            if (t != null) types[name] = t;
+            return t;
         }
 
         internal static GameObject Parse(string text, string source)
