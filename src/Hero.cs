@@ -59,7 +59,8 @@ public class Hero : ControlPlayerBase
         if (invincibleTime > 0)
             invincibleTime -= Time.deltaTime;
 
-        if (isRun && GameAttribute.InGame)
+        // A hero replaced this frame (restart, relay) waits for its deferred destroy.
+        if (isRun && GameAttribute.InGame && HeroAgent.curHero == this)
             GameAttribute.curController.GameUpdate(transform.position.z);
     }
 
