@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 经典模式：无尽奔跑，按距离计分
+/// 经典模式：按距离计分，跑完赛道或死亡后结算
 /// </summary>
 public class ClassicController : GameController
 {

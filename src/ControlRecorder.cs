@@ -6,7 +6,7 @@ public class ControlRecorder
 {
     public static HeroController controller;
     static List<ControlData> data=new List<ControlData>();
-    static string folder= "G:\\NorneLix\\UnityProj\\UnityProject\\Assets\\Resources\\ControlData\\";
+    static string folder= Application.dataPath + "/Resources/ControlData/";
     static int mode = 0;//0==record,1==play
     static int index = -1;
     static string lvid=string.Empty;

@@ -1,0 +1,436 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+public class DataTests : GameTest
+{
+    static List<HeroInfo> Heroes =>
+        (List<HeroInfo>)typeof(DataHero).GetField("heroList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+    static string State(HeroInfo h) => h.isOwn + "," + h.level + "," + h.hpLevel + "," + h.atkLevel + "," + h.scoreLevel;
+
+    static void SetMoney(int coin, int diamond)
+    {
+        Player.ModifyCoin(coin - Player.Coin);
+        Player.ModifyDiamond(diamond - Player.Diamond);
+    }
+
+    // Puts the heroes back as they were and saves them (SetHeroOwn(0) saves without changing anything).
+    static void RestoreHeroes(List<HeroInfo> orig, List<string> snap, int agent, int coin, int diamond)
+    {
+        Heroes.Clear();
+        Heroes.AddRange(orig);
+        for (int i = 0; i < orig.Count; i++)
+        {
+            byte[] v = snap[i].Split(',').Select(byte.Parse).ToArray();
+            orig[i].isOwn = v[0]; orig[i].level = v[1]; orig[i].hpLevel = v[2]; orig[i].atkLevel = v[3]; orig[i].scoreLevel = v[4];
+        }
+        DataHero.SetHeroOwn(0);
+        HeroAgent.ID = agent;
+        SetMoney(coin, diamond);
+    }
+
+    [Fact]
+    public void Job12_Hero_OwnUpgradeCostsStats_SaveSurvivesReload()
+    {
+        var orig = Heroes.ToList();
+        var snap = orig.Select(State).ToList();
+        int coin = Player.Coin, diamond = Player.Diamond, agent = HeroAgent.ID;
+        int id = orig.Count - 1;
+        HeroInfo h = DataHero.GetHero(id);
+        try
+        {
+            h.isOwn = 0; h.level = h.hpLevel = h.atkLevel = h.scoreLevel = 1;
+            int owned = DataHero.HeroOwnCount();
+            DataHero.SetHeroOwn(id);
+            Assert.True(DataHero.CheckhasHero(id));
+            Assert.Contains(id, DataHero.HeroOwnsIds());
+            Assert.Equal(owned + 1, DataHero.HeroOwnCount());
+
+            HeroAgent.ID = id;
+            SetMoney(h.levCast - 1, 0);
+            Assert.False(DataHero.HeroCanUp());
+            SetMoney(h.levCast, 0);
+            Assert.True(DataHero.HeroCanUp());
+            int hp = h.HP, hpNext = h.baseHPNext, atkNext = h.baseATKNext, scoreNext = h.baseScoreRateNext;
+            DataHero.Upgrade(id);
+            Assert.Equal(2, h.level);
+            Assert.Equal(hpNext + h.plusHP, h.HP);
+            Assert.True(h.HP > hp);
+            Assert.Equal(atkNext, h.baseATK);
+            Assert.Equal(scoreNext, h.baseScoreRate);
+
+            SetMoney(h.plusHPCast - 1, 0);
+            Assert.False(DataHero.AttCanUp());
+            SetMoney(h.plusHPCast, 0);
+            Assert.True(DataHero.AttCanUp());
+            int plusHp = h.plusHPNext, plusAtk = h.plusATKNext;
+            DataHero.UpgradePlusHP(id);
+            DataHero.UpgradePlueAtk(id);
+            Assert.Equal(plusHp, h.plusHP);
+            Assert.Equal(h.baseATK + plusAtk, h.ATK);
+            Heroes[0].isOwn = 0;
+            DataHero.UpgradePlueScore(id);
+            Assert.Equal(2, h.scoreLevel);
+
+            var saved = Heroes.Select(State).ToList();
+            Heroes.Clear();
+            DataHero.Init();
+            Assert.Equal(saved.Skip(1), Heroes.Skip(1).Select(State));
+            Assert.True(Heroes[0].IsOwn, "the first hero is owned after loading whatever the save says");
+            Assert.Equal(saved[0].Substring(1), State(Heroes[0]).Substring(1));
+        }
+        finally { RestoreHeroes(orig, snap, agent, coin, diamond); }
+    }
+
+    [Fact]
+    public void Hero_FifthLevelsCostDiamonds_LevelCapsAt25_TalentsAt10_TablesCoverEveryLevel()
+    {
+        var orig = Heroes.ToList();
+        var snap = orig.Select(State).ToList();
+        int coin = Player.Coin, diamond = Player.Diamond, agent = HeroAgent.ID;
+        int id = orig.Count - 1;
+        HeroInfo h = DataHero.GetHero(id);
+        try
+        {
+            foreach (HeroInfo x in orig)
+            {
+                for (byte lv = 1; lv <= 25; lv++)
+                {
+                    x.level = lv;
+                    Assert.True(x.HP > 0 && x.ATK > 0 && x.maxMP > 0 && x.skillValue > 0 && x.MPUpBound > 0, x.name + " level " + lv);
+                    Assert.True(lv == 25 ? x.levCast == 0 : x.levCast > 0 && x.baseHPNext > 0 && x.baseATKNext > 0 && x.maxMPNext > 0, x.name + " level " + lv);
+                    Assert.Equal(lv == 25 ? 0 : x.baseScoreRateNext, x.baseScoreRateNext);
+                }
+                for (byte t = 1; t <= 10; t++)
+                {
+                    x.hpLevel = x.atkLevel = x.scoreLevel = t;
+                    Assert.True(t == 10 ? x.plusHPCast == 0 : x.plusHPCast > 0 && x.plusATKCast > 0 && x.plusScoreRateCast > 0, x.name + " talent " + t);
+                    Assert.True(x.HP >= x.baseHP && x.ATK >= x.baseATK && x.ScoreRate >= x.baseScoreRate + x.plusScoreRateNext * 0);
+                }
+            }
+
+            HeroAgent.ID = id;
+            h.level = 4;
+            SetMoney(1000000, h.levCast - 1);
+            Assert.False(DataHero.HeroCanUp());
+            SetMoney(0, h.levCast);
+            Assert.True(DataHero.HeroCanUp());
+            h.level = 5;
+            SetMoney(h.levCast - 1, 1000000);
+            Assert.False(DataHero.HeroCanUp());
+            SetMoney(h.levCast, 0);
+            Assert.True(DataHero.HeroCanUp());
+
+            h.hpLevel = 4; h.atkLevel = h.scoreLevel = 10;
+            Assert.Equal(0, h.plusATKCast + h.plusScoreRateCast);
+            SetMoney(1000000, h.plusHPCast - 1);
+            Assert.False(DataHero.AttCanUp());
+            SetMoney(0, h.plusHPCast);
+            Assert.True(DataHero.AttCanUp());
+
+            h.level = 24;
+            DataHero.Upgrade(id);
+            DataHero.Upgrade(id);
+            Assert.Equal(25, h.level);
+            Assert.Equal(0, h.baseHPNext);
+            Assert.True(h.isUnlockMecha);
+            h.hpLevel = 9;
+            DataHero.UpgradePlusHP(id);
+            DataHero.UpgradePlusHP(id);
+            Assert.Equal(10, h.hpLevel);
+            Assert.Equal(0, h.plusHPNext);
+            SetMoney(1000000, 1000000);
+            Assert.False(DataHero.HeroCanUp());
+            Assert.False(DataHero.AttCanUp());
+
+            h.level = 1; h.hpLevel = h.atkLevel = h.scoreLevel = 1;
+            DataHero.OneKeyFullLevel(id);
+            DataHero.OneKeyFullADVLevel(id);
+            Assert.Equal("25,10,10,10", State(h).Substring(State(h).IndexOf(',') + 1));
+
+            h.level = 1;
+            int[] before = DataHero.HeroStats();
+            h.level = 12;
+            Assert.Equal(new[] { 1, 1, 0, 0, 0 }, DataHero.HeroStats().Zip(before, (a, b) => a - b));
+        }
+        finally { RestoreHeroes(orig, snap, agent, coin, diamond); }
+    }
+
+    static DataLevel Levels(bool hard) => hard ? DataLevelHard.Instance : DataLevelNormal.Instance;
+
+    static void LoadLevels(bool hard, int target, int locked, string stars)
+    {
+        string k = hard ? "LevelHard" : "LevelNormal";
+        DataHelper.Save(k + "Target", target);
+        DataHelper.Save(k + "Locked", locked);
+        DataHelper.Save(k + "Stars", stars);
+        if (hard) DataLevelHard.Instance.Init(); else DataLevelNormal.Instance.Init();
+    }
+
+    static Action KeepLevels(bool hard)
+    {
+        string k = hard ? "LevelHard" : "LevelNormal";
+        int t = DataHelper.LoadInt(k + "Target"), l = DataHelper.LoadInt(k + "Locked");
+        string s = DataHelper.LoadString(k + "Stars");
+        return () => LoadLevels(hard, t, l, s);
+    }
+
+    [Theory, InlineData(false), InlineData(true)]
+    public void Job13_Level_StarsLockForwardBoxes_SurviveReload(bool hard)
+    {
+        Action restore = KeepLevels(hard);
+        try
+        {
+            LoadLevels(hard, 0, 0, "");
+            DataLevel d = Levels(hard);
+            Assert.Equal(0, d.TargetLevID);
+            Assert.False(d.Locked);
+            Assert.Equal(0, d.Star);
+            Assert.True(d.LevelForward());
+            Assert.Equal(1, d.TargetLevID);
+            Assert.True(d.Locked);
+            Assert.Equal(2, d.ReceiveFreeBox(2).star);
+            Assert.Equal(3, d.ReceiveFreeBox(4).star);
+            d.UnLockLev();
+            Assert.False(d.Locked);
+            d.UpdateLevelStar(0, 3);
+            Assert.Equal(3, d.ReceiveRMBBox(1).star);
+            Assert.Equal(11, d.Star);
+
+            if (hard) DataLevelHard.Instance.Init(); else DataLevelNormal.Instance.Init();
+            Assert.Equal(1, d.TargetLevID);
+            Assert.False(d.Locked);
+            Assert.Equal(new[] { 3, 3, 2, 0, 3, 0 }, d.LeveList.Take(6).Select(l => l.star));
+        }
+        finally { restore(); }
+    }
+
+    [Fact]
+    public void Level_LockFollowsTargetLevelStars_ForwardStopsAtLast()
+    {
+        Action restore = KeepLevels(false);
+        try
+        {
+            LoadLevels(false, 0, 0, "");
+            DataLevel d = Levels(false);
+            d.LevelForward();
+            d.LevelForward();
+            Assert.Equal(2, d.GetLevel(d.TargetLevID).unlockStar);
+            Assert.True(d.Locked);
+            d.UpdateLevelStar(5, 1);
+            Assert.True(d.Locked);
+            d.UpdateLevelStar(6, 1);
+            Assert.False(d.Locked);
+            d.UpdateLevelStar(6, 0);
+            Assert.True(d.Locked);
+
+            int last = d.LeveList.Count - 1;
+            while (d.LevelForward()) { }
+            Assert.Equal(last, d.TargetLevID);
+            Assert.True(d.Locked);
+            Assert.False(d.LevelForward());
+            Assert.Equal(last, d.TargetLevID);
+            Assert.Equal(last, DataHelper.LoadInt("LevelNormalTarget"));
+            Assert.Equal(1, DataHelper.LoadInt("LevelNormalLocked"));
+        }
+        finally { restore(); }
+    }
+
+    [Fact]
+    public void JuneCandies_SharedTotal_ClaimSpendsIt_AndMovesOthersBack()
+    {
+        var tasks = Enumerable.Range(0, 3).Select(i => DataJuneDay.JuneDayDic[i]).ToList();
+        var status = tasks.Select(t => t.curStatus).ToList();
+        int total = DataHelper.LoadInt("CandyNum"), coin = Player.Coin, diamond = Player.Diamond;
+        string saved = DataHelper.LoadString("JuneData");
+        try
+        {
+            tasks.ForEach(t => t.curStatus = Task.TaskStatus.UNFINISH);
+            DataProp.GetAeward(new Prop(10015, "糖果", 120 - total));
+            Assert.All(tasks, t => Assert.Equal(Task.TaskStatus.WAITRECEIVE, t.curStatus));
+            Assert.All(tasks, t => Assert.Equal(120, t.curProgress));
+
+            DataJuneDay.ReceiveAchvReward(2);
+            Assert.Equal(coin + 500000, Player.Coin);
+            Assert.Equal(diamond + 300, Player.Diamond);
+            Assert.Contains("UI/ViewAward/content/title \"成功获得\"", Screen());
+            Click("UI/ViewAward/content/btn_ok");
+            Assert.Equal(new[] { Task.TaskStatus.UNFINISH, Task.TaskStatus.UNFINISH, Task.TaskStatus.COMPLETED }, tasks.Select(t => t.curStatus));
+
+            DataProp.GetAeward(new Prop(10015, "糖果", 30));
+            Assert.Equal(new[] { Task.TaskStatus.WAITRECEIVE, Task.TaskStatus.UNFINISH, Task.TaskStatus.COMPLETED }, tasks.Select(t => t.curStatus));
+            Assert.Equal("0:30:1,1:30:0,2:30:2", DataHelper.LoadString("JuneData"));
+            Assert.Equal(30, DataHelper.LoadInt("CandyNum"));
+        }
+        finally
+        {
+            if (Shows("UI/ViewAward/content/btn_ok [button]")) Click("UI/ViewAward/content/btn_ok");
+            DataJuneDay.CheckCandyTask(total - DataHelper.LoadInt("CandyNum"));
+            for (int i = 0; i < 3; i++) tasks[i].curStatus = status[i];
+            DataHelper.Save("JuneData", saved);
+            SetMoney(coin, diamond);
+        }
+    }
+
+    [Fact]
+    public void PowerUp_UpgradeCostsUntilMaxLevel_ThenStops_StockNeverNegative()
+    {
+        var all = DataPowerUp.PowerUpDic.Values.ToList();
+        var snap = all.Select(p => (p.level, p.num)).ToList();
+        try
+        {
+            foreach (PowerUp p in all)
+            {
+                for (p.level = 1; p.level <= p.maxLevel; p.level++)
+                    Assert.True(p.level < p.maxLevel ? p.CoinCast > 0 : p.CoinCast == 0, p.name + " " + p.level);
+                if (p.type == PowerUp.Type.Consume) continue;
+                for (p.level = 1; p.level <= p.maxLevel; p.level++)
+                    Assert.True(p.Duration > 0, p.name + " " + p.level);
+            }
+            PowerUp m = DataPowerUp.GetPowerUp(203);
+            m.level = 1;
+            DataPowerUp.Upgrade(203);
+            Assert.Equal(2, m.level);
+            m.level = m.maxLevel - 1;
+            DataPowerUp.Upgrade(203);
+            DataPowerUp.Upgrade(203);
+            Assert.Equal(m.maxLevel, m.level);
+            Assert.Equal(0, m.CoinCast);
+            DataPowerUp.ModifyNum(203, -m.num - 5);
+            Assert.Equal(0, m.num);
+            Assert.Contains("203:" + m.maxLevel + ":0", DataHelper.LoadString("PowerUpData"));
+            PowerUp heal = DataPowerUp.GetPowerUp(300);
+            DataPowerUp.Upgrade(300);
+            Assert.Equal(heal.maxLevel, heal.level);
+        }
+        finally
+        {
+            for (int i = 0; i < all.Count; i++) { all[i].level = snap[i].level; all[i].num = snap[i].num; }
+            DataPowerUp.ModifyNum(203, 0);
+        }
+    }
+
+    [Fact]
+    public void Player_EnoughChecksAtTheBoundary_ChangesSavedAndShown()
+    {
+        int coin = Player.Coin, diamond = Player.Diamond, phy = Player.Phy;
+        try
+        {
+            Assert.True(Player.CoinEnough(coin) && !Player.CoinEnough(coin + 1));
+            Assert.True(Player.DiamondEnough(diamond) && !Player.DiamondEnough(diamond + 1));
+            Assert.True(Player.PhyEnough(phy) && !Player.PhyEnough(phy + 1));
+            Player.ModifyCoin(7);
+            Player.ModifyDiamond(-1);
+            Player.ModifyPhy(-phy);
+            Assert.Equal(coin + 7, DataHelper.LoadInt("Coin"));
+            Assert.Equal(diamond - 1, DataHelper.LoadInt("Diamond"));
+            Assert.False(Player.PhyEnough(1));
+            string screen = Screen();
+            Assert.Contains("UI/ViewTitle/coin/value \"" + (coin + 7) + "\"", screen);
+            Assert.Contains("UI/ViewTitle/diamond/value \"" + (diamond - 1) + "\"", screen);
+            Assert.Contains("UI/ViewTitle/phy/value \"0/" + Player.MaxPhy + "\"", screen);
+        }
+        finally
+        {
+            SetMoney(coin, diamond);
+            Player.ModifyPhy(phy - Player.Phy);
+        }
+    }
+
+    static Action KeepTasks()
+    {
+        var snap = DataTask.TaskDic.Values.Select(t => (t, t.curProgress, t.curStatus)).ToList();
+        string saved = DataHelper.LoadString("TaskData");
+        return () =>
+        {
+            foreach (var s in snap) { s.t.curProgress = s.curProgress; s.t.curStatus = s.curStatus; }
+            DataHelper.Save("TaskData", saved);
+        };
+    }
+
+    [Fact]
+    public void DailyTasks_LevelPassCountsUnfinishedOnly_RewardOnce()
+    {
+        Action restore = KeepTasks();
+        int coin = Player.Coin, diamond = Player.Diamond, phy = Player.Phy;
+        var t = DataTask.TaskDic;
+        try
+        {
+            DataTask.DailyReset();
+            Assert.False(DataTask.HasReward);
+            for (int i = 0; i < 3; i++) DataTask.LevelPass();
+            Assert.True(DataTask.HasReward);
+            Assert.Equal(new[] { 1, 3, 3 }, t.Values.Select(x => x.curProgress));
+            Assert.Equal(new[] { Task.TaskStatus.WAITRECEIVE, Task.TaskStatus.WAITRECEIVE, Task.TaskStatus.UNFINISH }, t.Values.Select(x => x.curStatus));
+            Assert.Equal("0:1:1,1:3:1,2:3:0", DataHelper.LoadString("TaskData"));
+
+            Assert.Equal(2, DataTask.ReceiveReward(0).Length);
+            Assert.Equal(coin + 500, Player.Coin);
+            Assert.Equal(phy + 5, Player.Phy);
+            Assert.Equal(Task.TaskStatus.COMPLETED, t[0].curStatus);
+            Assert.Empty(DataTask.ReceiveReward(0));
+            Assert.Empty(DataTask.ReceiveReward(2));
+            Assert.Equal(coin + 500, Player.Coin);
+        }
+        finally
+        {
+            restore();
+            SetMoney(coin, diamond);
+            Player.ModifyPhy(phy - Player.Phy);
+        }
+    }
+
+    [Fact]
+    public void NewDay_ResetsDailyStateOnce_RefillsStaminaOnlyUpToMax()
+    {
+        string[] keys = { "LastDay", "IsSign", "IsJuneSign", "SignedDays", "MonthCardDays", "MonthCardReward", "MonthCardExpire", "LifelongReward" };
+        var ints = keys.ToDictionary(k => k, k => DataHelper.LoadInt(k));
+        int draw = DataProp.LuckDrawHasFree, phy = Player.Phy;
+        Action restoreTasks = KeepTasks();
+        int today = (int)(DateTime.Now.Date.Ticks / TimeSpan.TicksPerDay);
+        Action markDay = () =>
+        {
+            DataHelper.Save("IsSign", 1);
+            DataHelper.Save("IsJuneSign", 1);
+            DataProp.UseLuckDrawFree();
+            Player.ModifyPhy(1 - Player.Phy);
+            DataTask.LevelPass();
+        };
+        try
+        {
+            DataTask.DailyReset();
+            markDay();
+            DataHelper.Save("LastDay", today - 1);
+            NetTimeUtil.CheckNewDay();
+            Assert.Equal(today, DataHelper.LoadInt("LastDay"));
+            Assert.True(DataSign.CheckSignAvaible());
+            Assert.Equal(0, DataHelper.LoadInt("IsJuneSign"));
+            Assert.Equal(1, DataProp.LuckDrawHasFree);
+            Assert.Equal(Player.MaxPhy, Player.Phy);
+            Assert.Equal(0, DataTask.TaskDic[1].curProgress);
+
+            markDay();
+            NetTimeUtil.CheckNewDay();
+            Assert.False(DataSign.CheckSignAvaible());
+            Assert.Equal(1, DataHelper.LoadInt("IsJuneSign"));
+            Assert.Equal(0, DataProp.LuckDrawHasFree);
+            Assert.Equal(1, Player.Phy);
+            Assert.Equal(1, DataTask.TaskDic[1].curProgress);
+
+            Player.ModifyPhy(Player.MaxPhy + 5 - Player.Phy);
+            DataHelper.Save("LastDay", today - 1);
+            NetTimeUtil.CheckNewDay();
+            Assert.Equal(Player.MaxPhy + 5, Player.Phy);
+        }
+        finally
+        {
+            foreach (var kv in ints) DataHelper.Save(kv.Key, kv.Value);
+            DataHelper.Save("LuckDrawFree", draw);
+            Player.ModifyPhy(phy - Player.Phy);
+            restoreTasks();
+        }
+    }
+}
