@@ -85,7 +85,7 @@ namespace UnityEngine
             return s;
         }
 
-        // Every active object that shows a Text, a Button or a Filled Image, by path from its root.
+        // Every active object that shows a Text, a Button, a Filled Image or a Tiled one's width, by path from its root.
         static string Screen()
         {
             var sb = new StringBuilder();
@@ -102,6 +102,8 @@ namespace UnityEngine
             Image img = g.GetComponent<Image>();
             if (img != null && img.enabled && img.type == Image.Type.Filled)
                 parts.Add("[fill " + img.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            if (img != null && img.enabled && img.type == Image.Type.Tiled)
+                parts.Add("[cells " + (t as RectTransform).sizeDelta.x.ToString("0", CultureInfo.InvariantCulture) + " wide]");
             Text text = g.GetComponent<Text>();
             if (text != null && text.enabled) parts.Add("\"" + (text.text ?? "").Replace("\n", "\\n") + "\"");
             if (parts.Count > 0) sb.Append(PathOf(t)).Append(' ').Append(string.Join(" ", parts)).Append('\n');

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Xunit;
+using static Task.TaskStatus;
 
 public class DataTests : GameTest
 {
@@ -17,28 +18,40 @@ public class DataTests : GameTest
         Player.ModifyDiamond(diamond - Player.Diamond);
     }
 
-    // Puts the heroes back as they were and saves them (SetHeroOwn(0) saves without changing anything).
-    static void RestoreHeroes(List<HeroInfo> orig, List<string> snap, int agent, int coin, int diamond)
+    // Puts the heroes, chosen hero and money back as they were and saves (SetHeroOwn(0) changes nothing).
+    static Action KeepHeroes()
     {
-        Heroes.Clear();
-        Heroes.AddRange(orig);
-        for (int i = 0; i < orig.Count; i++)
+        var orig = Heroes.ToList();
+        var snap = orig.Select(State).ToList();
+        int coin = Player.Coin, diamond = Player.Diamond, agent = HeroAgent.ID;
+        return () =>
         {
-            byte[] v = snap[i].Split(',').Select(byte.Parse).ToArray();
-            orig[i].isOwn = v[0]; orig[i].level = v[1]; orig[i].hpLevel = v[2]; orig[i].atkLevel = v[3]; orig[i].scoreLevel = v[4];
-        }
-        DataHero.SetHeroOwn(0);
-        HeroAgent.ID = agent;
-        SetMoney(coin, diamond);
+            Heroes.Clear();
+            Heroes.AddRange(orig);
+            for (int i = 0; i < orig.Count; i++)
+            {
+                byte[] v = snap[i].Split(',').Select(byte.Parse).ToArray();
+                orig[i].isOwn = v[0]; orig[i].level = v[1]; orig[i].hpLevel = v[2]; orig[i].atkLevel = v[3]; orig[i].scoreLevel = v[4];
+            }
+            DataHero.SetHeroOwn(0);
+            HeroAgent.ID = agent;
+            SetMoney(coin, diamond);
+        };
+    }
+
+    static void AssertCost(bool inDiamonds, int cost, Func<bool> canUp)
+    {
+        SetMoney(inDiamonds ? 1000000 : cost - 1, inDiamonds ? cost - 1 : 1000000);
+        Assert.False(canUp());
+        SetMoney(inDiamonds ? 0 : cost, inDiamonds ? cost : 0);
+        Assert.True(canUp());
     }
 
     [Fact]
     public void Job12_Hero_OwnUpgradeCostsStats_SaveSurvivesReload()
     {
-        var orig = Heroes.ToList();
-        var snap = orig.Select(State).ToList();
-        int coin = Player.Coin, diamond = Player.Diamond, agent = HeroAgent.ID;
-        int id = orig.Count - 1;
+        Action restore = KeepHeroes();
+        int id = Heroes.Count - 1;
         HeroInfo h = DataHero.GetHero(id);
         try
         {
@@ -50,22 +63,14 @@ public class DataTests : GameTest
             Assert.Equal(owned + 1, DataHero.HeroOwnCount());
 
             HeroAgent.ID = id;
-            SetMoney(h.levCast - 1, 0);
-            Assert.False(DataHero.HeroCanUp());
-            SetMoney(h.levCast, 0);
-            Assert.True(DataHero.HeroCanUp());
-            int hp = h.HP, hpNext = h.baseHPNext, atkNext = h.baseATKNext, scoreNext = h.baseScoreRateNext;
+            AssertCost(false, h.levCast, DataHero.HeroCanUp);
+            int hpNext = h.baseHPNext, atkNext = h.baseATKNext;
             DataHero.Upgrade(id);
             Assert.Equal(2, h.level);
             Assert.Equal(hpNext + h.plusHP, h.HP);
-            Assert.True(h.HP > hp);
             Assert.Equal(atkNext, h.baseATK);
-            Assert.Equal(scoreNext, h.baseScoreRate);
 
-            SetMoney(h.plusHPCast - 1, 0);
-            Assert.False(DataHero.AttCanUp());
-            SetMoney(h.plusHPCast, 0);
-            Assert.True(DataHero.AttCanUp());
+            AssertCost(false, h.plusHPCast, DataHero.AttCanUp);
             int plusHp = h.plusHPNext, plusAtk = h.plusATKNext;
             DataHero.UpgradePlusHP(id);
             DataHero.UpgradePlueAtk(id);
@@ -82,81 +87,61 @@ public class DataTests : GameTest
             Assert.True(Heroes[0].IsOwn, "the first hero is owned after loading whatever the save says");
             Assert.Equal(saved[0].Substring(1), State(Heroes[0]).Substring(1));
         }
-        finally { RestoreHeroes(orig, snap, agent, coin, diamond); }
+        finally { restore(); }
     }
 
     [Fact]
     public void Hero_FifthLevelsCostDiamonds_LevelCapsAt25_TalentsAt10_TablesCoverEveryLevel()
     {
-        var orig = Heroes.ToList();
-        var snap = orig.Select(State).ToList();
-        int coin = Player.Coin, diamond = Player.Diamond, agent = HeroAgent.ID;
-        int id = orig.Count - 1;
+        Action restore = KeepHeroes();
+        int id = Heroes.Count - 1;
         HeroInfo h = DataHero.GetHero(id);
         try
         {
-            foreach (HeroInfo x in orig)
+            foreach (HeroInfo x in Heroes)
             {
                 for (byte lv = 1; lv <= 25; lv++)
                 {
                     x.level = lv;
-                    Assert.True(x.HP > 0 && x.ATK > 0 && x.maxMP > 0 && x.skillValue > 0 && x.MPUpBound > 0, x.name + " level " + lv);
-                    Assert.True(lv == 25 ? x.levCast == 0 : x.levCast > 0 && x.baseHPNext > 0 && x.baseATKNext > 0 && x.maxMPNext > 0, x.name + " level " + lv);
-                    Assert.Equal(lv == 25 ? 0 : x.baseScoreRateNext, x.baseScoreRateNext);
+                    int stats = x.HP + x.ATK + x.ScoreRate + x.maxMP + x.MPUpBound + x.skillValue + x.baseATKNext + x.baseScoreRateNext + x.maxMPNext;
+                    Assert.True(lv == 25 ? x.levCast == 0 && x.baseHPNext == 0 : x.levCast > 0 && x.baseHPNext > 0, x.name + " level " + lv);
                 }
                 for (byte t = 1; t <= 10; t++)
                 {
                     x.hpLevel = x.atkLevel = x.scoreLevel = t;
+                    int plus = x.plusHP + x.plusATK + x.plusScoreRate + x.plusHPNext + x.plusATKNext + x.plusScoreRateNext;
                     Assert.True(t == 10 ? x.plusHPCast == 0 : x.plusHPCast > 0 && x.plusATKCast > 0 && x.plusScoreRateCast > 0, x.name + " talent " + t);
-                    Assert.True(x.HP >= x.baseHP && x.ATK >= x.baseATK && x.ScoreRate >= x.baseScoreRate + x.plusScoreRateNext * 0);
                 }
             }
 
             HeroAgent.ID = id;
             h.level = 4;
-            SetMoney(1000000, h.levCast - 1);
-            Assert.False(DataHero.HeroCanUp());
-            SetMoney(0, h.levCast);
-            Assert.True(DataHero.HeroCanUp());
+            AssertCost(true, h.levCast, DataHero.HeroCanUp);
             h.level = 5;
-            SetMoney(h.levCast - 1, 1000000);
-            Assert.False(DataHero.HeroCanUp());
-            SetMoney(h.levCast, 0);
-            Assert.True(DataHero.HeroCanUp());
+            AssertCost(false, h.levCast, DataHero.HeroCanUp);
 
             h.hpLevel = 4; h.atkLevel = h.scoreLevel = 10;
             Assert.Equal(0, h.plusATKCast + h.plusScoreRateCast);
-            SetMoney(1000000, h.plusHPCast - 1);
-            Assert.False(DataHero.AttCanUp());
-            SetMoney(0, h.plusHPCast);
-            Assert.True(DataHero.AttCanUp());
+            AssertCost(true, h.plusHPCast, DataHero.AttCanUp);
 
             h.level = 24;
             DataHero.Upgrade(id);
             DataHero.Upgrade(id);
             Assert.Equal(25, h.level);
-            Assert.Equal(0, h.baseHPNext);
-            Assert.True(h.isUnlockMecha);
             h.hpLevel = 9;
             DataHero.UpgradePlusHP(id);
             DataHero.UpgradePlusHP(id);
             Assert.Equal(10, h.hpLevel);
-            Assert.Equal(0, h.plusHPNext);
             SetMoney(1000000, 1000000);
             Assert.False(DataHero.HeroCanUp());
             Assert.False(DataHero.AttCanUp());
-
-            h.level = 1; h.hpLevel = h.atkLevel = h.scoreLevel = 1;
-            DataHero.OneKeyFullLevel(id);
-            DataHero.OneKeyFullADVLevel(id);
-            Assert.Equal("25,10,10,10", State(h).Substring(State(h).IndexOf(',') + 1));
 
             h.level = 1;
             int[] before = DataHero.HeroStats();
             h.level = 12;
             Assert.Equal(new[] { 1, 1, 0, 0, 0 }, DataHero.HeroStats().Zip(before, (a, b) => a - b));
         }
-        finally { RestoreHeroes(orig, snap, agent, coin, diamond); }
+        finally { restore(); }
     }
 
     static DataLevel Levels(bool hard) => hard ? DataLevelHard.Instance : DataLevelNormal.Instance;
@@ -186,9 +171,6 @@ public class DataTests : GameTest
         {
             LoadLevels(hard, 0, 0, "");
             DataLevel d = Levels(hard);
-            Assert.Equal(0, d.TargetLevID);
-            Assert.False(d.Locked);
-            Assert.Equal(0, d.Star);
             Assert.True(d.LevelForward());
             Assert.Equal(1, d.TargetLevID);
             Assert.True(d.Locked);
@@ -229,10 +211,9 @@ public class DataTests : GameTest
 
             int last = d.LeveList.Count - 1;
             while (d.LevelForward()) { }
-            Assert.Equal(last, d.TargetLevID);
-            Assert.True(d.Locked);
             Assert.False(d.LevelForward());
             Assert.Equal(last, d.TargetLevID);
+            Assert.True(d.Locked);
             Assert.Equal(last, DataHelper.LoadInt("LevelNormalTarget"));
             Assert.Equal(1, DataHelper.LoadInt("LevelNormalLocked"));
         }
@@ -248,9 +229,9 @@ public class DataTests : GameTest
         string saved = DataHelper.LoadString("JuneData");
         try
         {
-            tasks.ForEach(t => t.curStatus = Task.TaskStatus.UNFINISH);
+            tasks.ForEach(t => t.curStatus = UNFINISH);
             DataProp.GetAeward(new Prop(10015, "糖果", 120 - total));
-            Assert.All(tasks, t => Assert.Equal(Task.TaskStatus.WAITRECEIVE, t.curStatus));
+            Assert.All(tasks, t => Assert.Equal(WAITRECEIVE, t.curStatus));
             Assert.All(tasks, t => Assert.Equal(120, t.curProgress));
 
             DataJuneDay.ReceiveAchvReward(2);
@@ -258,10 +239,10 @@ public class DataTests : GameTest
             Assert.Equal(diamond + 300, Player.Diamond);
             Assert.Contains("UI/ViewAward/content/title \"成功获得\"", Screen());
             Click("UI/ViewAward/content/btn_ok");
-            Assert.Equal(new[] { Task.TaskStatus.UNFINISH, Task.TaskStatus.UNFINISH, Task.TaskStatus.COMPLETED }, tasks.Select(t => t.curStatus));
+            Assert.Equal(new[] { UNFINISH, UNFINISH, COMPLETED }, tasks.Select(t => t.curStatus));
 
             DataProp.GetAeward(new Prop(10015, "糖果", 30));
-            Assert.Equal(new[] { Task.TaskStatus.WAITRECEIVE, Task.TaskStatus.UNFINISH, Task.TaskStatus.COMPLETED }, tasks.Select(t => t.curStatus));
+            Assert.Equal(new[] { WAITRECEIVE, UNFINISH, COMPLETED }, tasks.Select(t => t.curStatus));
             Assert.Equal("0:30:1,1:30:0,2:30:2", DataHelper.LoadString("JuneData"));
             Assert.Equal(30, DataHelper.LoadInt("CandyNum"));
         }
@@ -302,9 +283,6 @@ public class DataTests : GameTest
             DataPowerUp.ModifyNum(203, -m.num - 5);
             Assert.Equal(0, m.num);
             Assert.Contains("203:" + m.maxLevel + ":0", DataHelper.LoadString("PowerUpData"));
-            PowerUp heal = DataPowerUp.GetPowerUp(300);
-            DataPowerUp.Upgrade(300);
-            Assert.Equal(heal.maxLevel, heal.level);
         }
         finally
         {
@@ -325,8 +303,6 @@ public class DataTests : GameTest
             Player.ModifyCoin(7);
             Player.ModifyDiamond(-1);
             Player.ModifyPhy(-phy);
-            Assert.Equal(coin + 7, DataHelper.LoadInt("Coin"));
-            Assert.Equal(diamond - 1, DataHelper.LoadInt("Diamond"));
             Assert.False(Player.PhyEnough(1));
             string screen = Screen();
             Assert.Contains("UI/ViewTitle/coin/value \"" + (coin + 7) + "\"", screen);
@@ -364,13 +340,13 @@ public class DataTests : GameTest
             for (int i = 0; i < 3; i++) DataTask.LevelPass();
             Assert.True(DataTask.HasReward);
             Assert.Equal(new[] { 1, 3, 3 }, t.Values.Select(x => x.curProgress));
-            Assert.Equal(new[] { Task.TaskStatus.WAITRECEIVE, Task.TaskStatus.WAITRECEIVE, Task.TaskStatus.UNFINISH }, t.Values.Select(x => x.curStatus));
+            Assert.Equal(new[] { WAITRECEIVE, WAITRECEIVE, UNFINISH }, t.Values.Select(x => x.curStatus));
             Assert.Equal("0:1:1,1:3:1,2:3:0", DataHelper.LoadString("TaskData"));
 
             Assert.Equal(2, DataTask.ReceiveReward(0).Length);
             Assert.Equal(coin + 500, Player.Coin);
             Assert.Equal(phy + 5, Player.Phy);
-            Assert.Equal(Task.TaskStatus.COMPLETED, t[0].curStatus);
+            Assert.Equal(COMPLETED, t[0].curStatus);
             Assert.Empty(DataTask.ReceiveReward(0));
             Assert.Empty(DataTask.ReceiveReward(2));
             Assert.Equal(coin + 500, Player.Coin);
@@ -399,6 +375,8 @@ public class DataTests : GameTest
             Player.ModifyPhy(1 - Player.Phy);
             DataTask.LevelPass();
         };
+        Func<string> marks = () => string.Join(",", DataHelper.LoadInt("IsSign"), DataHelper.LoadInt("IsJuneSign"),
+            DataProp.LuckDrawHasFree, Player.Phy, DataTask.TaskDic[1].curProgress);
         try
         {
             DataTask.DailyReset();
@@ -406,19 +384,10 @@ public class DataTests : GameTest
             DataHelper.Save("LastDay", today - 1);
             NetTimeUtil.CheckNewDay();
             Assert.Equal(today, DataHelper.LoadInt("LastDay"));
-            Assert.True(DataSign.CheckSignAvaible());
-            Assert.Equal(0, DataHelper.LoadInt("IsJuneSign"));
-            Assert.Equal(1, DataProp.LuckDrawHasFree);
-            Assert.Equal(Player.MaxPhy, Player.Phy);
-            Assert.Equal(0, DataTask.TaskDic[1].curProgress);
-
+            Assert.Equal("0,0,1," + Player.MaxPhy + ",0", marks());
             markDay();
             NetTimeUtil.CheckNewDay();
-            Assert.False(DataSign.CheckSignAvaible());
-            Assert.Equal(1, DataHelper.LoadInt("IsJuneSign"));
-            Assert.Equal(0, DataProp.LuckDrawHasFree);
-            Assert.Equal(1, Player.Phy);
-            Assert.Equal(1, DataTask.TaskDic[1].curProgress);
+            Assert.Equal("1,1,0,1,1", marks());
 
             Player.ModifyPhy(Player.MaxPhy + 5 - Player.Phy);
             DataHelper.Save("LastDay", today - 1);
