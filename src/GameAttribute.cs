@@ -60,6 +60,8 @@ public static class GameAttribute
     public static void SetPVPController()
     {
         gameType = GameType.PVP;
+        // PVPController.ScoreAdd scales points by the level: the player's level progress.
+        CurLevelID = DataLevelNormal.Instance.TargetLevID;
         curController = PVPController.Instance;
     }
 

@@ -8,10 +8,17 @@ public class GameMain : MonoBehaviour
 {
     void Awake()
     {
+        // GameCamera moves its own object and shakes the camera below it (Shake zeroes the
+        // camera's localPosition), so the camera is a child of the follow rig.
+        GameObject rig = new GameObject("GameCamera");
         GameObject cam = new GameObject("Main Camera", typeof(Camera));
         cam.tag = "MainCamera";
-        new GameObject("Cam_Speed").transform.SetParent(cam.transform);
-        cam.AddComponent<GameCamera>();
+        cam.transform.SetParent(rig.transform);
+        // Speed lines show only while sprinting (GameCamera.ShowSpeedLine).
+        GameObject speedLines = new GameObject("Cam_Speed");
+        speedLines.transform.SetParent(rig.transform);
+        speedLines.SetActive(false);
+        rig.AddComponent<GameCamera>();
 
         GameObject tallaRen = new GameObject("TallaRen");
         tallaRen.AddComponent<Loom>();

@@ -304,7 +304,7 @@ public class SimpleAI : MonoBehaviour {
         public float duration;
         UnityAction act;
 
-        public ActionData(float delay, float duration, UnityAction act)
+        public ActionData(float duration, float delay, UnityAction act)
         {
             this.delay = delay;
             this.act = act;

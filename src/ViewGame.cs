@@ -190,6 +190,7 @@ public class ViewGame
 
         goalPass.SetActive(true);
         left.gameObject.SetActive(true);
+        runBar.SetActive(true);
 
         //设置值
         Level info = DataLevel.Current.GetLevel(GameAttribute.CurLevelID);
@@ -223,8 +224,7 @@ public class ViewGame
         goalPvp.transform.Find("me/name").GetComponent<Text>().text = "我";
         goalPvp.transform.Find("player/name").GetComponent<Text>().text = TallaRenMgr.instance.p2.nickName;
 
-        // The run bar is hidden here, and no other style shown turns it back on, so later modes
-        // keep it hidden after a PVP match.
+        // The run bar is hidden here; StyleDefault shows it again for level runs.
         runBar.gameObject.SetActive(false);
 
         skill1.SetActive(true);

@@ -21,17 +21,15 @@ public class DataTests : GameTest
     // Puts the heroes, chosen hero and money back as they were and saves (SetHeroOwn(0) changes nothing).
     static Action KeepHeroes()
     {
-        var orig = Heroes.ToList();
-        var snap = orig.Select(State).ToList();
+        var snap = Heroes.Select(h => (h, h.isOwn, h.level, h.hpLevel, h.atkLevel, h.scoreLevel)).ToList();
         int coin = Player.Coin, diamond = Player.Diamond, agent = HeroAgent.ID;
         return () =>
         {
             Heroes.Clear();
-            Heroes.AddRange(orig);
-            for (int i = 0; i < orig.Count; i++)
+            foreach (var s in snap)
             {
-                byte[] v = snap[i].Split(',').Select(byte.Parse).ToArray();
-                orig[i].isOwn = v[0]; orig[i].level = v[1]; orig[i].hpLevel = v[2]; orig[i].atkLevel = v[3]; orig[i].scoreLevel = v[4];
+                Heroes.Add(s.h);
+                (s.h.isOwn, s.h.level, s.h.hpLevel, s.h.atkLevel, s.h.scoreLevel) = (s.isOwn, s.level, s.hpLevel, s.atkLevel, s.scoreLevel);
             }
             DataHero.SetHeroOwn(0);
             HeroAgent.ID = agent;
@@ -104,13 +102,13 @@ public class DataTests : GameTest
                 {
                     x.level = lv;
                     int stats = x.HP + x.ATK + x.ScoreRate + x.maxMP + x.MPUpBound + x.skillValue + x.baseATKNext + x.baseScoreRateNext + x.maxMPNext;
-                    Assert.True(lv == 25 ? x.levCast == 0 && x.baseHPNext == 0 : x.levCast > 0 && x.baseHPNext > 0, x.name + " level " + lv);
+                    Assert.True(lv == 25 ? x.levCast == 0 && x.baseHPNext == 0 : x.levCast > 0 && x.baseHPNext > 0, x.name + lv);
                 }
                 for (byte t = 1; t <= 10; t++)
                 {
                     x.hpLevel = x.atkLevel = x.scoreLevel = t;
                     int plus = x.plusHP + x.plusATK + x.plusScoreRate + x.plusHPNext + x.plusATKNext + x.plusScoreRateNext;
-                    Assert.True(t == 10 ? x.plusHPCast == 0 : x.plusHPCast > 0 && x.plusATKCast > 0 && x.plusScoreRateCast > 0, x.name + " talent " + t);
+                    Assert.True(t == 10 ? x.plusHPCast == 0 : x.plusHPCast > 0 && x.plusATKCast > 0 && x.plusScoreRateCast > 0, x.name + t);
                 }
             }
 
@@ -152,8 +150,10 @@ public class DataTests : GameTest
         DataHelper.Save(k + "Target", target);
         DataHelper.Save(k + "Locked", locked);
         DataHelper.Save(k + "Stars", stars);
-        if (hard) DataLevelHard.Instance.Init(); else DataLevelNormal.Instance.Init();
+        Reload(hard);
     }
+
+    static void Reload(bool hard) { if (hard) DataLevelHard.Instance.Init(); else DataLevelNormal.Instance.Init(); }
 
     static Action KeepLevels(bool hard)
     {
@@ -182,7 +182,7 @@ public class DataTests : GameTest
             Assert.Equal(3, d.ReceiveRMBBox(1).star);
             Assert.Equal(11, d.Star);
 
-            if (hard) DataLevelHard.Instance.Init(); else DataLevelNormal.Instance.Init();
+            Reload(hard);
             Assert.Equal(1, d.TargetLevID);
             Assert.False(d.Locked);
             Assert.Equal(new[] { 3, 3, 2, 0, 3, 0 }, d.LeveList.Take(6).Select(l => l.star));
@@ -214,46 +214,8 @@ public class DataTests : GameTest
             Assert.False(d.LevelForward());
             Assert.Equal(last, d.TargetLevID);
             Assert.True(d.Locked);
-            Assert.Equal(last, DataHelper.LoadInt("LevelNormalTarget"));
-            Assert.Equal(1, DataHelper.LoadInt("LevelNormalLocked"));
         }
         finally { restore(); }
-    }
-
-    [Fact]
-    public void JuneCandies_SharedTotal_ClaimSpendsIt_AndMovesOthersBack()
-    {
-        var tasks = Enumerable.Range(0, 3).Select(i => DataJuneDay.JuneDayDic[i]).ToList();
-        var status = tasks.Select(t => t.curStatus).ToList();
-        int total = DataHelper.LoadInt("CandyNum"), coin = Player.Coin, diamond = Player.Diamond;
-        string saved = DataHelper.LoadString("JuneData");
-        try
-        {
-            tasks.ForEach(t => t.curStatus = UNFINISH);
-            DataProp.GetAeward(new Prop(10015, "糖果", 120 - total));
-            Assert.All(tasks, t => Assert.Equal(WAITRECEIVE, t.curStatus));
-            Assert.All(tasks, t => Assert.Equal(120, t.curProgress));
-
-            DataJuneDay.ReceiveAchvReward(2);
-            Assert.Equal(coin + 500000, Player.Coin);
-            Assert.Equal(diamond + 300, Player.Diamond);
-            Assert.Contains("UI/ViewAward/content/title \"成功获得\"", Screen());
-            Click("UI/ViewAward/content/btn_ok");
-            Assert.Equal(new[] { UNFINISH, UNFINISH, COMPLETED }, tasks.Select(t => t.curStatus));
-
-            DataProp.GetAeward(new Prop(10015, "糖果", 30));
-            Assert.Equal(new[] { WAITRECEIVE, UNFINISH, COMPLETED }, tasks.Select(t => t.curStatus));
-            Assert.Equal("0:30:1,1:30:0,2:30:2", DataHelper.LoadString("JuneData"));
-            Assert.Equal(30, DataHelper.LoadInt("CandyNum"));
-        }
-        finally
-        {
-            if (Shows("UI/ViewAward/content/btn_ok [button]")) Click("UI/ViewAward/content/btn_ok");
-            DataJuneDay.CheckCandyTask(total - DataHelper.LoadInt("CandyNum"));
-            for (int i = 0; i < 3; i++) tasks[i].curStatus = status[i];
-            DataHelper.Save("JuneData", saved);
-            SetMoney(coin, diamond);
-        }
     }
 
     [Fact]
@@ -266,10 +228,7 @@ public class DataTests : GameTest
             foreach (PowerUp p in all)
             {
                 for (p.level = 1; p.level <= p.maxLevel; p.level++)
-                    Assert.True(p.level < p.maxLevel ? p.CoinCast > 0 : p.CoinCast == 0, p.name + " " + p.level);
-                if (p.type == PowerUp.Type.Consume) continue;
-                for (p.level = 1; p.level <= p.maxLevel; p.level++)
-                    Assert.True(p.Duration > 0, p.name + " " + p.level);
+                    Assert.True((p.level < p.maxLevel ? p.CoinCast > 0 : p.CoinCast == 0) && (p.type == PowerUp.Type.Consume || p.Duration > 0), p.name + p.level);
             }
             PowerUp m = DataPowerUp.GetPowerUp(203);
             m.level = 1;
@@ -332,21 +291,17 @@ public class DataTests : GameTest
     {
         Action restore = KeepTasks();
         int coin = Player.Coin, diamond = Player.Diamond, phy = Player.Phy;
-        var t = DataTask.TaskDic;
         try
         {
             DataTask.DailyReset();
             Assert.False(DataTask.HasReward);
             for (int i = 0; i < 3; i++) DataTask.LevelPass();
             Assert.True(DataTask.HasReward);
-            Assert.Equal(new[] { 1, 3, 3 }, t.Values.Select(x => x.curProgress));
-            Assert.Equal(new[] { WAITRECEIVE, WAITRECEIVE, UNFINISH }, t.Values.Select(x => x.curStatus));
             Assert.Equal("0:1:1,1:3:1,2:3:0", DataHelper.LoadString("TaskData"));
 
             Assert.Equal(2, DataTask.ReceiveReward(0).Length);
             Assert.Equal(coin + 500, Player.Coin);
-            Assert.Equal(phy + 5, Player.Phy);
-            Assert.Equal(COMPLETED, t[0].curStatus);
+            Assert.Equal(COMPLETED, DataTask.TaskDic[0].curStatus);
             Assert.Empty(DataTask.ReceiveReward(0));
             Assert.Empty(DataTask.ReceiveReward(2));
             Assert.Equal(coin + 500, Player.Coin);

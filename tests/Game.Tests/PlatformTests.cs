@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using LitJson;
 using TallaRen;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,7 +20,7 @@ public class PlatformTests : GameTest
     }
 
     static void Msg(string payload, int from = P2, string flag = "true") =>
-        Sdk("{'action':'busiMsgNotify','tRsp':{'userID':" + from + ",'hasPayload':" + flag + ",'payload':" + JsonMapper.ToJson(payload.Replace('\'', '"')) + "}}");
+        Sdk("{'action':'busiMsgNotify','tRsp':{'userID':" + from + ",'hasPayload':" + flag + ",'payload':'" + payload.Replace("'", "\\'") + "'}}");
 
     static int Count(string product)
     {
@@ -53,9 +52,17 @@ public class PlatformTests : GameTest
         var cp = go.AddComponent<TallaRenControlPlayer>();
         cp.Init(model, mech);
         hc.SetEnable(false);
+        hc.SetSpeed(15);
         PVPController.Instance.controlPlayer = cp;
         Mgr.p2.userId = P2;
         return cp;
+    }
+
+    static bool Runs(ControlPlayerBase cp)
+    {
+        float z = cp.transform.position.z;
+        Wait(0.1f);
+        return cp.transform.position.z > z;
     }
 
     static void Clean(ControlPlayerBase cp)
@@ -143,19 +150,16 @@ public class PlatformTests : GameTest
     {
         PVPAI ai = ViewPVPMatch.pvpAI;
         var cp = Shadow();
-        var anim = cp.model.GetComponent<Animator>();
         try
         {
             Msg("{'type':5,'heroId':2,'evolve':1}");
             Assert.True(Mgr.p2.heroId == 2 && Mgr.p2.isEvolve);
             Msg("{'type':7,'status':0}");
             Assert.False(Mgr.p2.isPause);
-            Assert.Equal("run", anim.state);
+            Assert.True(Runs(cp));
             Msg("{'type':7,'status':1}");
-            anim.state = "";
-            Wait(0.1f);
             Assert.True(Mgr.p2.isPause);
-            Assert.Equal("", anim.state);
+            Assert.False(Runs(cp));
 
             Msg("{'type':8,'x':2,'y':0,'z':-450}");
             Assert.Equal(new Vector3(2, 0, -450), cp.transform.position);
@@ -204,18 +208,16 @@ public class PlatformTests : GameTest
     public void OpponentOperation_SlowEvolveDegenerateAndEnable()
     {
         var cp = Shadow();
-        var anim = cp.model.GetComponent<Animator>();
         try
         {
             Msg("{'type':6,'operation':" + (int)Operation.SlowDown + "}");
+            Assert.True(cp.controller.RunSpeed < 15);
             Wait(1.1f);
             Assert.Equal(15, cp.controller.RunSpeed);
             Msg("{'type':6,'operation':7}");
-            Assert.Equal("run", anim.state);
+            Assert.True(Runs(cp));
             Msg("{'type':6,'operation':8}");
-            anim.state = "";
-            Wait(0.1f);
-            Assert.Equal("", anim.state);
+            Assert.False(Runs(cp));
             Msg("{'type':6,'operation':9}");
             Wait(0.4f);
             Assert.True(cp.isEvolveing && cp.modelMesh.activeSelf && !cp.model.activeSelf);
@@ -229,7 +231,7 @@ public class PlatformTests : GameTest
     public void Login_RegistersOnlyWithoutSavedId_AndRefusesWrongToken()
     {
         int id = DataHelper.LoadInt("TallaRen_USERID");
-        string token = DataHelper.LoadString("TallaRen_TOKEN");
+        string token = DataHelper.LoadString("TallaRen_TOKEN"), nick = Mgr.p1.nickName;
         int last = TallaRenServer.Get().lastUserID;
         const string hosts = "{'action':'hostListResponse','data':'{}'}";
         try
@@ -255,6 +257,7 @@ public class PlatformTests : GameTest
             DataHelper.Save("TallaRen_TOKEN", token);
             Mgr.Login();
             Wait(0.1f);
+            Mgr.p1.nickName = nick;
         }
         Assert.Equal(TallaRenMgr.ExpectedState.None, Mgr.expectedState);
     }
