@@ -1,12 +1,10 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// 困难模式关卡数据，存档保存当前关卡、锁定与每关星数
+/// 困难模式关卡数据：与普通模式相同的存取，文件与存档键为 LevelHard
 /// </summary>
-public class DataLevelHard : DataLevel
+public class DataLevelHard : DataLevelNormal
 {
     static DataLevelHard instance;
-    public static DataLevelHard Instance
+    public static new DataLevelHard Instance
     {
         get
         {
@@ -16,26 +14,5 @@ public class DataLevelHard : DataLevel
         }
     }
 
-    public void Init()
-    {
-        leveList = ParseLevelFile("LevelHard");
-        targetLevID = DataHelper.LoadInt("LevelHardTarget", 0);
-        locked = DataHelper.LoadInt("LevelHardLocked", 0);
-        string stars = DataHelper.LoadString("LevelHardStars", string.Empty);
-        if (stars == string.Empty)
-            return;
-        string[] arr = stars.Split(',');
-        for (int i = 0; i < arr.Length && i < leveList.Count; i++)
-            leveList[i].star = int.Parse(arr[i]);
-    }
-
-    public override void Save()
-    {
-        DataHelper.Save("LevelHardTarget", targetLevID);
-        DataHelper.Save("LevelHardLocked", locked);
-        List<string> list = new List<string>();
-        foreach (Level level in leveList)
-            list.Add(level.star.ToString());
-        DataHelper.Save("LevelHardStars", string.Join(",", list.ToArray()));
-    }
+    DataLevelHard() : base("LevelHard") { }
 }

@@ -247,12 +247,6 @@ namespace DG.Tweening
                 if (!t.killed && Equals(t.target, target)) { t.Kill(complete); n++; }
             return n;
         }
-        public static int KillAll(bool complete = false)
-        {
-            Tween[] all = active.ToArray();
-            foreach (Tween t in all) t.Kill(complete);
-            return all.Length;
-        }
     }
 
     public static class TweenSettingsExtensions
@@ -289,7 +283,6 @@ namespace DG.Tweening
             if (complete) t.Finish();
             t.Die();
         }
-        public static void Complete(this Tween t) { if (t != null && !t.killed) t.Finish(); }
         public static bool IsPlaying(this Tween t) => t != null && !t.killed && !t.complete && !t.paused;
         public static bool IsActive(this Tween t) => t != null && !t.killed;
         public static bool IsComplete(this Tween t) => t != null && t.complete;

@@ -35,21 +35,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        // Destroys the whole scene and drops tweens, coroutines and input (for tests that start over).
-        public static void Reset()
-        {
-            foreach (GameObject g in Scene.Roots()) Scene.DestroyNow(g);
-            Scene.EndOfFrame();
-            DG.Tweening.DOTween.KillAll();
-            Coroutines.Clear();
-            Input.EndFrame();
-            Input.Release();
-            Input.EndFrame();
-            Time.timeScale = 1;
-            QuitRequested = false;
-            EventSystem.current = new EventSystem();
-        }
-
         public static void Run(float seconds)
         {
             int n = (int)Math.Ceiling(seconds / Step - 1e-4);
@@ -177,7 +162,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int b) => b == 0 && down;
         public static bool GetMouseButton(int b) => b == 0 && held;
         public static bool GetMouseButtonUp(int b) => b == 0 && up;
-        public static int touchCount => 0;
         internal static void Press(Vector3 at) { mousePosition = at; held = down = true; }
         internal static void Release() { held = false; up = true; }
         internal static void EndFrame() { keysDown.Clear(); down = up = false; }

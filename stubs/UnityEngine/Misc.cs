@@ -232,7 +232,6 @@ namespace UnityEngine
         }
         public static string UnEscapeURL(string s) => System.Net.WebUtility.UrlDecode(s);
         public static string UnEscapeURL(string s, Encoding e) => System.Net.WebUtility.UrlDecode(s);
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
         public void Dispose() { }
     }
 

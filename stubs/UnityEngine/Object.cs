@@ -206,7 +206,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => on && go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -347,8 +347,6 @@ namespace UnityEngine
             running.RemoveAll(c => c.done);
         }
 
-        internal static void Clear() => running.Clear();
-
         internal static IEnumerator Delayed(MonoBehaviour mb, string method, float delay)
         {
             yield return new WaitForSeconds(delay);

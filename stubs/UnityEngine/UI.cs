@@ -61,7 +61,6 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
         public Type type;
         public FillMethod fillMethod;
         public bool preserveAspect;
