@@ -125,19 +125,9 @@ public class ViewMap
         DataLevel.SetCurrentData(data);
         GameAttribute.CurLevelID = id;
         if (isHard)
-        {
             GameAttribute.SetHardController();
-            ViewTeamRelay.Open(ShowTask);
-        }
         else
-        {
             GameAttribute.SetPassController();
-            ShowTask();
-        }
-    }
-
-    static void ShowTask()
-    {
         ViewLevelTask.Open(false, StartLevel);
     }
 

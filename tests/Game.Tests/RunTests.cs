@@ -56,10 +56,11 @@ public class RunTests : GameTest
         Click(M + "btn_" + (hard ? "hard" : "normal"));
         Click(M + "list/level_" + id, 1);
         Has(shows);
-        if (hard) Click(Team);
         Click(Task, 3);
         Click(Task, 0.1f);
-        if (hard) Click(Team, 0.1f);
+        if (!hard) return;
+        Has("UI/ViewTeamRelay/team \"" + DataHero.GetHero(HeroAgent.ID).name);
+        Click(Team, 0.1f);
     }
 
     static void Sprint(float wait) => Click(G + "left/powerUp_302", wait);
@@ -130,7 +131,7 @@ public class RunTests : GameTest
             Levels(0);
             NetTimeUtil.isJuneDay = june;
             int phy = Player.Phy;
-            StartLevel(0, true, "UI/ViewTeamRelay/team \"" + DataHero.GetHero(HeroAgent.ID).name);
+            StartLevel(0, true);
             Assert.Equal(phy - 3, Player.Phy);
             Assert.Equal(1.2f, GameAttribute.speedRate, 3);
             Sprint(7.2f);
