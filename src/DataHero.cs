@@ -1028,8 +1028,7 @@ public class DataLevel
     public Level ReceiveFreeBox(int id)
     {
         Level level = leveList[id];
-        // The free box gives 3 stars only for id 4 and 2 stars for the rest. It does not call
-        // Save, unlike ReceiveRMBBox.
+        // The free box gives 3 stars only for id 4 and 2 stars for the rest.
         if (id == 4)
         {
             level.star = 3;
@@ -1038,6 +1037,7 @@ public class DataLevel
         {
             level.star = 2;
         }
+        Save();
         return level;
 
     }

@@ -115,7 +115,7 @@ public static class HeroAgent
 
     /// <summary>
     /// Uses a power-up; free is false when it comes out of stock. Using one that is still running
-    /// starts it again. Each level of the power-up adds 2 s to its 5 s; the heal is instant.
+    /// starts it again. It lasts its level's duration from the data; the heal is instant.
     /// </summary>
     public static void UsePowerUp(int id, bool free)
     {
@@ -139,8 +139,7 @@ public static class HeroAgent
 
         powerUps[id] = prop;
         ViewGame.AddPowerUpIcon(id);
-        float dura = id == 300 ? 0 : 5 + 2 * DataPowerUp.GetPowerUp(id).level;
-        prop.Trigger(0, dura);
+        prop.Trigger(0, DataPowerUp.GetPowerUp(id).Duration);
     }
 
     public static void PowerUpRemove(int id)

@@ -55,6 +55,7 @@ public class PassController : GameController {
     public override void GameBuild()
     {
         dataLevel = DataLevel.Current;
+        levelID = GameAttribute.CurLevelID;
         if (GameAttribute.gameType == GameAttribute.GameType.HARD)
         {
 			// 设置竞技模式默认英雄组
@@ -68,7 +69,6 @@ public class PassController : GameController {
             Umeng.Analytics.Event("level_mode");
             Umeng.GA.StartLevel("level" + levelID);
         }
-        levelID = GameAttribute.CurLevelID;
         curLevel = dataLevel.GetLevel(levelID);
         gameMode = curLevel.gameMode;
         Debug.Log("gameType:" + GameAttribute.gameType);

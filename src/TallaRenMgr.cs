@@ -977,6 +977,14 @@ public class TallaRenMgr : MonoBehaviour
 				break;
 			}
 		}
+		foreach (Prop prop in list)
+		{
+			DataProp.GetAeward(prop);
+		}
+		foreach (int roleID in list2)
+		{
+			DataHero.SetHeroOwn(roleID);
+		}
 		if (list2.Count > 0)
 		{
 			ViewAward.OpenRole("DDXZ.And.V1.Role" + list2[0], list.ToArray(), null);

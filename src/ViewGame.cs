@@ -190,7 +190,6 @@ public class ViewGame
 
         goalPass.SetActive(true);
         left.gameObject.SetActive(true);
-        runBar.SetActive(true);
 
         //设置值
         Level info = DataLevel.Current.GetLevel(GameAttribute.CurLevelID);
@@ -224,7 +223,7 @@ public class ViewGame
         goalPvp.transform.Find("me/name").GetComponent<Text>().text = "我";
         goalPvp.transform.Find("player/name").GetComponent<Text>().text = TallaRenMgr.instance.p2.nickName;
 
-        // The run bar is hidden here; StyleDefault shows it again for level runs.
+        // The run bar is hidden here; Open shows it again for every other mode.
         runBar.gameObject.SetActive(false);
 
         skill1.SetActive(true);
@@ -285,6 +284,7 @@ public class ViewGame
         // Resets the mp bar to its empty width of 30, matching UpdateMpBar at value 0.
         mpBarValue.rectTransform.sizeDelta = new Vector2(30, 34);
 
+        runBar.SetActive(true);
         //目标
         if (GameAttribute.gameType == GameAttribute.GameType.CLASSIC)
         {
@@ -694,10 +694,8 @@ public class ViewGame
         int i = 0;
         for (i = 0; i < curPowerUpItemList.Count; i++)
         {
-            // Survivors are repacked 90 units apart while AddPowerUpIcon places new icons 95 units
-            // apart, so spacing can differ between removed-and-repacked icons and newly added
-            // ones.
-            curPowerUpItemList[i].transform.localPosition = new Vector3(90 * i, 0, 0);
+            // Survivors are repacked 95 units apart, as AddPowerUpIcon places new icons.
+            curPowerUpItemList[i].transform.localPosition = new Vector3(95 * i, 0, 0);
         }
     }
 

@@ -302,7 +302,7 @@ public class ViewHome
 	{
 		if (DataLevelNormal.Instance.TargetLevID < 4)
 		{
-			ViewMsg.Open("过关第3关后开放", "提示");
+			ViewMsg.Open("过关第4关后开放", "提示");
 			return;
 		}
 
@@ -315,7 +315,7 @@ public class ViewHome
 	{
 		if (DataLevelNormal.Instance.TargetLevID < 7)
 		{
-			ViewMsg.Open("过关第5关后开放", "提示");
+			ViewMsg.Open("过关第7关后开放", "提示");
 			return;
 		}
 		

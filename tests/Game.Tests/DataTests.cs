@@ -174,12 +174,12 @@ public class DataTests : GameTest
             Assert.True(d.LevelForward());
             Assert.Equal(1, d.TargetLevID);
             Assert.True(d.Locked);
-            Assert.Equal(2, d.ReceiveFreeBox(2).star);
-            Assert.Equal(3, d.ReceiveFreeBox(4).star);
             d.UnLockLev();
             Assert.False(d.Locked);
             d.UpdateLevelStar(0, 3);
             Assert.Equal(3, d.ReceiveRMBBox(1).star);
+            Assert.Equal(2, d.ReceiveFreeBox(2).star);
+            Assert.Equal(3, d.ReceiveFreeBox(4).star);
             Assert.Equal(11, d.Star);
 
             Reload(hard);

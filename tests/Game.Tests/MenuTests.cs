@@ -93,7 +93,7 @@ public class MenuTests : GameTest
         Click(Home + "bottom/btn_enter_pass", 1);
         Expect(Shows("UI/ViewMap/list/level_0 [button]"));
         Click("UI/ViewMap/btn_back", 1);
-        foreach (string mode in new[] { "classic 过关第3关后开放", "pvp 过关第5关后开放" })
+        foreach (string mode in new[] { "classic 过关第4关后开放", "pvp 过关第7关后开放" })
         {
             Click(Home + "bottom/btn_enter_" + mode.Split(' ')[0], 1);
             Expect(Shows("\"" + mode.Split(' ')[1] + "\"") && !Shows("UI/ViewReady/"));

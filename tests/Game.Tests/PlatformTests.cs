@@ -317,12 +317,14 @@ public class PlatformTests : GameTest
             Mgr.raceData.raceID = int.Parse(DateTime.Today.AddDays(-1).ToString("yyyyMMdd"));
             Mgr.GameOver();
             MethodInfo status = typeof(TallaRenMgr).GetMethod("GetPointTimeStatus", BindingFlags.NonPublic | BindingFlags.Instance);
+            int coin = Player.Coin, diamond = Player.Diamond;
             status.Invoke(Mgr, null);
             Wait(0.5f);
             Assert.Equal(5, Mgr.raceData.status);
             Assert.True(Shows("UI/ViewAward/content/title \"赛事奖励\""), Screen());
             Assert.True(Shows("\"金币 x1000\""));
             Click("UI/ViewAward/content/btn_ok");
+            Assert.Equal((coin + 1000, diamond + 10), (Player.Coin, Player.Diamond));
             status.Invoke(Mgr, null);
             Wait(0.5f);
             Assert.False(Shows("UI/ViewAward/content/btn_ok"));

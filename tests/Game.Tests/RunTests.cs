@@ -63,7 +63,12 @@ public class RunTests : GameTest
         Click(Team, 0.1f);
     }
 
-    static void Sprint(float wait) => Click(G + "left/powerUp_302", wait);
+    // At level 8 the sprint lasts 7 s (Resources/Data/PowerUp.json).
+    static void Sprint(float wait)
+    {
+        DataPowerUp.GetPowerUp(302).level = 8;
+        Click(G + "left/powerUp_302", wait);
+    }
 
     static void Until(Func<bool> done, float max = 60)
     {
@@ -205,11 +210,18 @@ public class RunTests : GameTest
     [Fact]
     public void Job5_Classic_RunResult() => Run(() =>
     {
+        StartPVP();
+        ViewPVPMatch.pvpAI.p2_end = true;
+        TallaRenMgr.instance.p2.score = -1000;
+        Until(() => Shows(PvpOk + " [button]"), 5);
+        if (Shows(Gift + "btn_close")) Click(Gift + "btn_close");
+        BackHome(PvpOk);
         Levels(4);
         int phy = Player.Phy, coin = Player.Coin;
         Click(Home + "classic", 1);
         Click("UI/ViewReady/btn_start", 3);
         Assert.Equal(phy - 1, Player.Phy);
+        Has(G + "right/run_bar/value [fill");
         Until(() => Shows(Revive));
         var cc = ClassicController.Instance;
         Assert.True(cc.score > 50, "score " + cc.score);
@@ -287,13 +299,9 @@ public class RunTests : GameTest
             Until(() => Shows(PvpOk + " [button]"), 5);
             Has("name/win \"胜利\"");
             BackHome(PvpOk);
-            StartLevel(0);
-            bool bar = Shows(G + "right/run_bar/value");
-            Click(PauseBtn, 0.1f);
-            Click(Pause + "btn_quit", 1);
             Levels(7);
             GameAttribute.SetPVPController();
-            Assert.True(bar && GameAttribute.CurLevelID > 0);
+            Assert.True(GameAttribute.CurLevelID > 0);
         }, () => GameAttribute.CurLevelID = lev);
     }
 
@@ -304,6 +312,7 @@ public class RunTests : GameTest
         StartLevel(0);
         Wait(1);
         int n = DataPowerUp.GetPowerUp(203).num;
+        DataPowerUp.GetPowerUp(203).level = 1;
         Click(G + "left/powerUp_203", 0.5f);
         Has(G + "left/powerUp_203/value \"" + (n - 1) + "\"");
         string cool = Line(G + "buttom/powerupParent/203/cool");
@@ -316,6 +325,10 @@ public class RunTests : GameTest
         Click(Pause + "btn_continue", 1);
         Assert.True(HeroAgent.heroPos.z > z + 10 && HeroAgent.heroPos.x == 0);
         Assert.NotEqual(cool, Line(G + "buttom/powerupParent/203/cool"));
+        Wait(3);
+        Has(G + "buttom/powerupParent/203/cool");
+        Wait(1);
+        Assert.DoesNotContain(G + "buttom/powerupParent/203/cool", Screen());
         var pc = PassController.Instance;
         Until(() => !Shows("hp/value_red [cells 213 wide]"));
         Has(G + "top_right/coin/value \"" + pc.coin + "\"");
