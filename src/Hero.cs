@@ -1,7 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// 玩家英雄：生命、受伤、射击、拾取
+/// 玩家英雄：生命、受伤、射击、拾取、怒气
+/// Rage grows by the hero's mpRate a second while running, up to maxMP for the hero's level; the
+/// rage bar and the skill icon show it. At maxMP the skill is charged: hero 1 may jump once more in
+/// the air, hero 2's shield blocks the next hit; using it empties the rage and the charge starts
+/// again. Heroes 0, 3 and 4 have their bonus all run (GameController.ResetValue).
 /// </summary>
 public class Hero : ControlPlayerBase
 {
@@ -19,6 +23,10 @@ public class Hero : ControlPlayerBase
     private float invincibleTime;
 
     private const int hurtValue = 200;
+
+    //怒气
+    private float mp;
+    private bool skillReady;
 
     public HeroController heroController { get { return controller; } }
 
@@ -42,6 +50,7 @@ public class Hero : ControlPlayerBase
         controller.SetInputEnable(true);
         controller.SetEnable(true);
         controller.SetDefaultSpeed();
+        controller.SetCallBack(SkillUsed);
     }
 
     public void SetEnable(bool value)
@@ -61,20 +70,46 @@ public class Hero : ControlPlayerBase
 
         // A hero replaced this frame (restart, relay) waits for its deferred destroy.
         if (isRun && GameAttribute.InGame && HeroAgent.curHero == this)
+        {
             GameAttribute.curController.GameUpdate(transform.position.z);
+            if (!isDie && !skillReady)
+                SetMP(mp + DataHero.GetHero(id).mpRate * Time.deltaTime);
+        }
+    }
+
+    void SetMP(float value)
+    {
+        HeroInfo info = DataHero.GetHero(id);
+        mp = Mathf.Min(value, info.maxMP);
+        ViewGame.UpdateMpBar(mp, mp / info.maxMP);
+        ViewGame.UpdateSkillCool(mp / info.maxMP);
+        skillReady = mp >= info.maxMP;
+        if (skillReady && id == 1)
+            controller.SetCanDoubleJump();
+    }
+
+    void SkillUsed()
+    {
+        SetMP(0);
     }
 
     /// <summary>
     /// Hits are ignored while dead, after the run has ended and for 1 s after the last hit. The
-    /// mecha and the sprint take no damage.
+    /// mecha and the sprint take no damage; hero 2's charged shield takes one hit.
     /// </summary>
     public void Hurt(int value)
     {
         if (isDie || invincibleTime > 0 || IsMecha || isSprint || GameAttribute.curController.isEnd)
             return;
 
-        hp -= value;
         invincibleTime = 1;
+        if (skillReady && id == 2)
+        {
+            SkillUsed();
+            return;
+        }
+
+        hp -= value;
         ViewGame.UpdateHP(Mathf.Max(hp, 0), maxHp);
         GameCamera.Instance.Shake();
         SoundManage.PlaySound("hero_hurt");

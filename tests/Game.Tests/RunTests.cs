@@ -358,6 +358,57 @@ public class RunTests : GameTest
         Assert.Equal((false, 1f), (GameAttribute.InGame, Time.timeScale));
     });
 
+    // Jumps, then jumps again in the air; returns the peak height above the ground.
+    static float JumpTwice()
+    {
+        float ground = HeroAgent.heroPos.y, top = ground;
+        Do("key W", "wait 0.25", "key W");
+        for (int i = 0; i < 20; i++, Wait(0.05f)) top = Math.Max(top, HeroAgent.heroPos.y);
+        return top - ground;
+    }
+
+    static int MpWidth() => int.Parse(Line(G + "buttom/mp_bar/value [cells ").Split(' ')[2]);
+
+    [Fact]
+    public void Hero_RageFillsAndCharges_DoubleJumpOnce_ShieldBlocksOneHit()
+    {
+        int agent = HeroAgent.ID;
+        Run(() =>
+        {
+            Levels(0);
+            foreach (int id in new[] { 1, 2 })
+            {
+                HeroAgent.ID = id;
+                StartLevel(0);
+                HeroAgent.SetEnable(false);
+                Wait(5);
+                Assert.InRange(MpWidth(), 150, 250);
+                Wait(5.5f);
+                Assert.Equal(350, MpWidth());
+                Has(G + "top_left/skill/cool [fill 1.00]");
+                HeroAgent.SetEnable(true);
+                Hero hero = HeroAgent.curHero;
+                if (id == 1)
+                {
+                    Assert.InRange(JumpTwice(), 2.2f, 4);
+                    Assert.InRange(MpWidth(), 30, 100);
+                    Assert.InRange(JumpTwice(), 0.5f, 1.9f);
+                }
+                else
+                {
+                    int hp = hero.hp;
+                    hero.Hurt(200);
+                    Assert.Equal((hp, 30), (hero.hp, MpWidth()));
+                    Wait(1.1f);
+                    hero.Hurt(200);
+                    Assert.Equal(hp - 200, hero.hp);
+                }
+                Click(PauseBtn, 0.1f);
+                Click(Pause + "btn_quit", 1);
+            }
+        }, () => HeroAgent.ID = agent);
+    }
+
     [Fact]
     public void Job8_Legendary_CoinAndPaidUpgrades()
     {
