@@ -9,37 +9,29 @@ namespace DG.Tweening.Core
 {
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
-    public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct { }
 }
 
 namespace DG.Tweening.Plugins.Options
 {
-    public struct FloatOptions { }
-    public struct VectorOptions { }
-    public struct QuaternionOptions { }
-    public struct ColorOptions { }
-    public struct NoOptions { }
+    public struct NoOptions { } // ColliderUnit's "using" needs the namespace to hold a type
 }
 
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
     public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InOutBack }
     public enum LoopType { Restart, Yoyo, Incremental }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-    public enum UpdateType { Normal, Late, Fixed, Manual }
 
     public abstract class Tween
     {
         public object target;
-        public object id;
         internal float duration, delay, delayLeft, elapsed;
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
-        internal bool relative, unscaled, started, killed, paused, complete, autoKill = true;
-        internal TweenCallback onComplete, onUpdate, onStart, onKill;
+        internal bool relative, unscaled, started, killed, complete;
+        internal TweenCallback onComplete, onUpdate;
 
         internal abstract void Startup();
         internal abstract void Apply(float t, int loop);
@@ -47,9 +39,9 @@ namespace DG.Tweening
 
         internal virtual void Advance(float dt)
         {
-            if (killed || paused || complete) return;
+            if (killed || complete) return;
             if (delayLeft > 0) { delayLeft -= dt; if (delayLeft > 0) return; dt = -delayLeft; delayLeft = 0; }
-            if (!started) { started = true; Startup(); onStart?.Invoke(); }
+            if (!started) { started = true; Startup(); }
             elapsed += dt;
             if (loops >= 0 && elapsed >= duration * loops) { Finish(); return; }
             int loop = duration > 0 ? (int)(elapsed / duration) : 0;
@@ -71,20 +63,18 @@ namespace DG.Tweening
             Goto(1, Math.Max(loops, 1) - 1);
             onUpdate?.Invoke();
             onComplete?.Invoke();
-            if (autoKill) Die();
+            Die();
         }
 
         internal void Die()
         {
-            if (killed) return;
             killed = true;
-            onKill?.Invoke();
         }
 
         internal virtual void Rewind(bool includeDelay)
         {
             if (!started) { started = true; Startup(); }
-            elapsed = 0; complete = false; paused = false;
+            elapsed = 0; complete = false;
             delayLeft = includeDelay ? delay : 0;
             Goto(0, 0);
         }
@@ -158,7 +148,6 @@ namespace DG.Tweening
     public sealed class Sequence : Tween
     {
         readonly List<Tween> items = new List<Tween>();
-        float lastPos;
 
         public Sequence Insert(float at, Tween t)
         {
@@ -169,18 +158,15 @@ namespace DG.Tweening
             duration = Math.Max(duration, t.delay + t.Full);
             return this;
         }
-        public Sequence Append(Tween t) { lastPos = duration; return Insert(lastPos, t); }
-        public Sequence Join(Tween t) => Insert(lastPos, t);
-        public Sequence AppendInterval(float s) { duration += s; lastPos = duration; return this; }
-        public Sequence AppendCallback(TweenCallback cb) => Append(new Tweener { get = () => new float[0], set = v => { }, end = new float[0], onComplete = cb });
+        public Sequence Join(Tween t) => Insert(0, t);
 
         internal override void Startup() { }
         internal override void Apply(float t, int loop) { }
         internal override void Advance(float dt)
         {
-            if (killed || paused || complete) return;
+            if (killed || complete) return;
             if (delayLeft > 0) { delayLeft -= dt; if (delayLeft > 0) return; dt = -delayLeft; delayLeft = 0; }
-            if (!started) { started = true; onStart?.Invoke(); }
+            started = true;
             elapsed += dt;
             foreach (Tween t in items) t.Advance(dt);
             onUpdate?.Invoke();
@@ -192,11 +178,11 @@ namespace DG.Tweening
             started = complete = true;
             foreach (Tween t in items) if (!t.killed) t.Finish();
             onComplete?.Invoke();
-            if (autoKill) Die();
+            Die();
         }
         internal override void Rewind(bool includeDelay)
         {
-            elapsed = 0; complete = paused = false; started = true;
+            elapsed = 0; complete = false; started = true;
             delayLeft = includeDelay ? delay : 0;
             foreach (Tween t in items) { t.killed = false; t.Rewind(true); }
         }
@@ -230,8 +216,6 @@ namespace DG.Tweening
             Make(null, duration, () => new[] { getter() }, v => setter(v[0]), new[] { endValue });
         public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) =>
             Make(null, duration, () => new float[] { getter() }, v => setter((int)Math.Round(v[0])), new float[] { endValue });
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
-            Make(null, duration, () => ShortcutExtensions.A(getter()), v => setter(ShortcutExtensions.V(v)), ShortcutExtensions.A(endValue));
 
         public static Sequence Sequence()
         {
@@ -263,14 +247,9 @@ namespace DG.Tweening
         }
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
-        public static T SetUpdate<T>(this T t, UpdateType type, bool isIndependentUpdate = false) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
         // Plays from the given value to the current one; the target jumps to the given value at once.
         public static T From<T>(this T t, bool isRelative = false) where T : Tweener { t.MakeFrom(isRelative); return t; }
     }
@@ -283,14 +262,8 @@ namespace DG.Tweening
             if (complete) t.Finish();
             t.Die();
         }
-        public static bool IsPlaying(this Tween t) => t != null && !t.killed && !t.complete && !t.paused;
-        public static bool IsActive(this Tween t) => t != null && !t.killed;
-        public static bool IsComplete(this Tween t) => t != null && t.complete;
-        public static void Pause(this Tween t) { if (t != null) t.paused = true; }
-        public static void Play(this Tween t) { if (t != null) t.paused = false; }
+        public static bool IsPlaying(this Tween t) => t != null && !t.killed && !t.complete;
         public static void Restart(this Tween t, bool includeDelay = true) { if (t != null && !t.killed) t.Rewind(includeDelay); }
-        public static void Rewind(this Tween t, bool includeDelay = true) { if (t != null && !t.killed) { t.Rewind(includeDelay); t.paused = true; } }
-        public static float Duration(this Tween t, bool includeLoops = true) => t == null ? 0 : includeLoops ? t.Full : t.duration;
     }
 
     public static class ShortcutExtensions
@@ -312,10 +285,6 @@ namespace DG.Tweening
             F1(t, () => t.position.y, y => { Vector3 p = t.position; p.y = y; t.position = p; }, end, duration);
         public static Tweener DOMoveZ(this Transform t, float end, float duration, bool snapping = false) =>
             F1(t, () => t.position.z, z => { Vector3 p = t.position; p.z = z; t.position = p; }, end, duration);
-        public static Tweener DOLocalMove(this Transform t, Vector3 end, float duration, bool snapping = false) =>
-            V3(t, () => t.localPosition, v => t.localPosition = v, end, duration);
-        public static Tweener DOLocalMoveX(this Transform t, float end, float duration, bool snapping = false) =>
-            F1(t, () => t.localPosition.x, x => { Vector3 p = t.localPosition; p.x = x; t.localPosition = p; }, end, duration);
         public static Tweener DOLocalMoveY(this Transform t, float end, float duration, bool snapping = false) =>
             F1(t, () => t.localPosition.y, y => { Vector3 p = t.localPosition; p.y = y; t.localPosition = p; }, end, duration);
         public static Tweener DOScale(this Transform t, Vector3 end, float duration) =>
@@ -343,13 +312,6 @@ namespace DG.Tweening
             tw.ease = Ease.Linear;
             return tw;
         }
-        public static Tweener DOPunchPosition(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
-        {
-            Tweener tw = V3(t, () => t.localPosition, v => t.localPosition = v, Vector3.zero, duration);
-            tw.offset = (x, i) => punch[i] * (float)Math.Sin(x * Math.PI * Math.Max(vibrato, 1)) * (1 - x);
-            tw.ease = Ease.Linear;
-            return tw;
-        }
         // Shake: random offsets that fade out, back at the start value at the end.
         public static Tweener DOShakePosition(this Transform t, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true)
         {
@@ -370,8 +332,6 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Graphic g, float end, float duration) =>
             F1(g, () => g.color.a, a => { Color c = g.color; c.a = a; g.color = c; }, end, duration);
-        public static Tweener DOColor(this Graphic g, Color end, float duration) =>
-            DOTween.Make(g, duration, () => new[] { g.color.r, g.color.g, g.color.b, g.color.a }, v => g.color = new Color(v[0], v[1], v[2], v[3]), new[] { end.r, end.g, end.b, end.a });
 
         public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
     }
