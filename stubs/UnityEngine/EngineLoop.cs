@@ -157,8 +157,6 @@ namespace UnityEngine
         static bool held, down, up;
         public static Vector3 mousePosition { get; internal set; } = new Vector3(360, 640, 0);
         public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
-        public static bool GetKey(KeyCode k) => keysDown.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => false;
         public static bool GetMouseButtonDown(int b) => b == 0 && down;
         public static bool GetMouseButton(int b) => b == 0 && held;
         public static bool GetMouseButtonUp(int b) => b == 0 && up;
