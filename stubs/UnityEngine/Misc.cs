@@ -23,19 +23,12 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
             new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
     }
-    public class AudioClip : Object
-    {
-        public float length;
-    }
+    public class AudioClip : Object { }
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, pitch = 1;
-        public bool loop, mute, playOnAwake;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
+        public bool loop, mute;
+        public void Play() { }
         public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
     }
 
@@ -44,15 +37,8 @@ namespace UnityEngine
     {
         public string state = "";
         public string lastTrigger = "";
-        public float speed = 1;
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void Play(string stateName, int layer = -1, float normalizedTime = 0) { state = stateName; }
         public void SetTrigger(string name) { lastTrigger = name; }
-        public void ResetTrigger(string name) { if (lastTrigger == name) lastTrigger = ""; }
-        public void SetBool(string name, bool v) { parameters[name] = v; }
-        public void SetFloat(string name, float v) { parameters[name] = v; }
-        public void SetInteger(string name, int v) { parameters[name] = v; }
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
     }
 
     public class Shader : Object
@@ -63,13 +49,11 @@ namespace UnityEngine
     {
         public Shader shader;
         public Color color = Color.white;
-        public Texture mainTexture;
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material m) { shader = m.shader; color = m.color; mainTexture = m.mainTexture; name = m.name; }
+        public Material(Material m) { shader = m.shader; color = m.color; name = m.name; }
     }
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material mat;
         [NonSerialized] bool own;
         public Material sharedMaterial { get => mat ??= new Material(Shader.Find("Standard")); set { mat = value; own = false; } }
@@ -80,9 +64,6 @@ namespace UnityEngine
             set { mat = value; own = true; }
         }
     }
-    public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
 
     public class Camera : Behaviour
     {
@@ -114,14 +95,10 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, LinuxPlayer }
 
     public static class Application
     {
         public static bool runInBackground;
-        public static int targetFrameRate = 30;
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string dataPath => AppContext.BaseDirectory;
         public static string persistentDataPath
@@ -172,17 +149,11 @@ namespace UnityEngine
             Save();
         }
         public static void SetInt(string key, int v) => Put(key, v);
-        public static void SetFloat(string key, float v) => Put(key, v);
         public static void SetString(string key, string v) => Put(key, v ?? "");
         public static int GetInt(string key, int def = 0) =>
             Data.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : def;
-        public static float GetFloat(string key, float def = 0) =>
-            Data.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : def;
         public static string GetString(string key, string def = "") =>
             Data.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : def;
-        public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save()
         {
             if (data == null) return;
@@ -191,32 +162,23 @@ namespace UnityEngine
     }
 
     // Fetches file:// and http(s):// URLs when made; done by the next frame.
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         public readonly string url;
         public byte[] bytes { get; private set; } = new byte[0];
-        public string error { get; private set; }
         public bool isDone => true;
-        public float progress => 1;
-        public string text => Encoding.UTF8.GetString(bytes);
 
-        public WWW(string url) : this(url, (byte[])null) { }
-        public WWW(string url, WWWForm form) : this(url, form?.data) { }
-        public WWW(string url, byte[] postData)
+        // A failed fetch leaves no bytes.
+        public WWW(string url)
         {
             this.url = url;
             try
             {
                 if (url.StartsWith("file://")) bytes = File.ReadAllBytes(new Uri(url).LocalPath);
-                else
-                {
-                    HttpResponseMessage r = postData == null ? http.GetAsync(url).Result : http.PostAsync(url, new ByteArrayContent(postData)).Result;
-                    bytes = r.Content.ReadAsByteArrayAsync().Result;
-                    if (!r.IsSuccessStatusCode) error = (int)r.StatusCode + " " + r.ReasonPhrase;
-                }
+                else bytes = http.GetAsync(url).Result.Content.ReadAsByteArrayAsync().Result;
             }
-            catch (Exception e) { error = (e.InnerException ?? e).Message; }
+            catch (Exception) { }
         }
 
         // A PNG gives its size; anything else gives Unity's 8x8 "missing" texture.
@@ -230,20 +192,6 @@ namespace UnityEngine
                 return new Texture2D(8, 8) { name = url };
             }
         }
-        public static string UnEscapeURL(string s) => System.Net.WebUtility.UrlDecode(s);
         public static string UnEscapeURL(string s, Encoding e) => System.Net.WebUtility.UrlDecode(s);
-        public void Dispose() { }
-    }
-
-    public class WWWForm
-    {
-        internal byte[] data = new byte[0];
-        readonly List<string> fields = new List<string>();
-        public void AddField(string key, string value)
-        {
-            fields.Add(Uri.EscapeDataString(key) + "=" + Uri.EscapeDataString(value));
-            data = Encoding.UTF8.GetBytes(string.Join("&", fields));
-        }
-        public void AddField(string key, int value) => AddField(key, value.ToString());
     }
 }
