@@ -22,28 +22,13 @@ namespace UnityEngine
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
-        public int GetInstanceID() => GetHashCode();
 
         public static void Destroy(Object o) => Scene.Destroy(o, 0);
         public static void Destroy(Object o, float t) => Scene.Destroy(o, t);
         public static void DestroyImmediate(Object o) => Scene.DestroyNow(o);
         public static void DontDestroyOnLoad(Object o) { }
 
-        public static T Instantiate<T>(T original) where T : Object => Scene.Instantiate(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Scene.Instantiate(original, parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T c = Scene.Instantiate(original, null);
-            Transform t = c is GameObject g ? g.transform : (c as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return c;
-        }
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (GameObject g in Scene.Objects())
-                if (g.activeInHierarchy) { T c = g.GetComponent<T>(); if (c != null) return c; }
-            return null;
-        }
+        public static T Instantiate<T>(T original) where T : Object => Scene.Instantiate(original);
     }
 
     public sealed class GameObject : Object
@@ -82,7 +67,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -111,11 +95,6 @@ namespace UnityEngine
             foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var l = new List<T>();
@@ -141,15 +120,6 @@ namespace UnityEngine
             foreach (Transform c in t.children.ToArray())
                 if (inactive || c.gameObject.selfActive) Collect(c, inactive, l);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
 
         // Active scene objects by name, or by path from a root ("UI/ViewHome").
         public static GameObject Find(string name)
@@ -163,14 +133,6 @@ namespace UnityEngine
                 if (g.name == name && g.activeInHierarchy) return g;
             return null;
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject g in Scene.Objects())
-                if (g.tag == tag && g.activeInHierarchy) return g;
-            return null;
-        }
-
-        public void SendMessage(string method, object value = null) => Scene.Send(this, method, value);
     }
 
     public class Component : Object
@@ -179,15 +141,9 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public override string name { get => go?.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string method, object value = null) => go.SendMessage(method, value);
     }
 
     public class Behaviour : Component
@@ -213,17 +169,8 @@ namespace UnityEngine
         internal bool awoken, started, onEnabled;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
-        public Coroutine StartCoroutine(string method)
-        {
-            var m = GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
         public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-        public void StopAllCoroutines() => Coroutines.Stop(this, null);
-        public void Invoke(string method, float delay) => StartCoroutine(Coroutines.Delayed(this, method, delay));
-        public void CancelInvoke() => StopAllCoroutines();
-        public static void print(object m) => Debug.Log(m);
+        public void StopAllCoroutines() => Coroutines.Stop(this);
     }
 
     public class Transform : Component, IEnumerable
@@ -253,9 +200,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -264,12 +208,6 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public void Translate(Vector3 d) => position += rotation * d;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 worldPosition) { if (worldPosition != position) rotation = Quaternion.LookRotation(worldPosition - position); }
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -307,32 +245,23 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) => Find(path);
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
         public void SetSiblingIndex(int i)
         {
             if (parentT == null) return;
             parentT.children.Remove(this);
             parentT.children.Insert(Math.Clamp(i, 0, parentT.children.Count), this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
     }
 
     // Every GameObject's transform. Anchors are centred: anchoredPosition is localPosition's x and y.
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition
         {
             get => new Vector2(localPosition.x, localPosition.y);
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -143,7 +143,7 @@ namespace UnityEngine
         }
 
         // ---- Instantiate: deep copy of a tree, component fields copied, references inside remapped.
-        internal static T Instantiate<T>(T original, Transform parent) where T : Object
+        internal static T Instantiate<T>(T original) where T : Object
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null) return original;
@@ -159,10 +159,8 @@ namespace UnityEngine
             if (!building)
             {
                 MakeLive(copy);
-                if (parent != null) copy.transform.SetParent(parent, false);
                 Enable(copy);
             }
-            else if (parent != null) copy.transform.SetParent(parent, false);
             return (T)map[original];
         }
 
@@ -174,7 +172,7 @@ namespace UnityEngine
             map[st] = t;
             t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
             var rt = (RectTransform)t; var srt = st as RectTransform;
-            if (srt != null) { rt.sizeDelta = srt.sizeDelta; rt.anchorMin = srt.anchorMin; rt.anchorMax = srt.anchorMax; rt.pivot = srt.pivot; }
+            if (srt != null) rt.sizeDelta = srt.sizeDelta;
             foreach (Component c in src.components)
             {
                 if (c is Transform || c.destroyed) continue;
@@ -271,7 +269,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator routine;
         internal bool done;
         internal float until = float.MinValue;
         internal bool realtime;
@@ -291,17 +288,17 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             running.Add(c);
             Step(c);
             return c;
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
+        internal static void Stop(MonoBehaviour owner)
         {
             foreach (Coroutine c in running)
-                if (c.owner == (object)owner && (routine == null || c.routine == routine)) c.done = true;
+                if (c.owner == (object)owner) c.done = true;
         }
 
         static void Step(Coroutine c)
@@ -345,12 +342,6 @@ namespace UnityEngine
                 Step(c);
             }
             running.RemoveAll(c => c.done);
-        }
-
-        internal static IEnumerator Delayed(MonoBehaviour mb, string method, float delay)
-        {
-            yield return new WaitForSeconds(delay);
-            Scene.Call(mb, method);
         }
     }
 }

@@ -220,7 +220,7 @@ public class SceneTests : GameTest
             Wait(1);
             Assert.False(hit);
             Wait(1.2f);
-            Assert.True(hit && target.childCount == 1 && UnityEngine.Object.FindObjectOfType<Rocket>() == null);
+            Assert.True(hit && target.childCount == 1 && GameObject.Find("Game_rocket(Clone)") == null);
             Wait(0.8f);
             Assert.Equal(0, target.childCount);
 
