@@ -41,13 +41,6 @@ namespace UnityEngine
         internal override (Vector3, Vector3) Local => (center, size);
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override (Vector3, Vector3) Local => (center, Vector3.one * radius * 2);
-    }
-
     public struct Bounds
     {
         public Vector3 center, size;
@@ -65,12 +58,7 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        public CharacterController controller;
         public Collider collider;
-        public Vector3 point, normal, moveDirection;
-        public float moveLength;
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     // Move translates without blocking and keeps y >= 0; grounded when y <= 0. Each Move that
@@ -81,10 +69,7 @@ namespace UnityEngine
     {
         public Vector3 center;
         public float height = 2, radius = 0.5f;
-        public float slopeLimit = 45, stepOffset = 0.3f;
-        public Vector3 velocity { get; private set; }
         public bool isGrounded => transform.position.y <= 0;
-        public CollisionFlags collisionFlags { get; private set; }
         readonly HashSet<Collider> inside = new HashSet<Collider>();
         internal override (Vector3, Vector3) Local => (center, new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2));
 
@@ -93,14 +78,11 @@ namespace UnityEngine
             Vector3 p = transform.position + motion;
             if (p.y < 0) p.y = 0;
             transform.position = p;
-            velocity = motion / Time.deltaTime;
-            collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;
-            if (Active) Touch(motion);
-            return collisionFlags;
+            if (Active) Touch();
+            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }
 
-        void Touch(Vector3 motion)
+        void Touch()
         {
             Bounds me = bounds;
             foreach (Collider c in Scene.colliders.ToArray())
@@ -116,7 +98,7 @@ namespace UnityEngine
                 else
                 {
                     if (!Active) return;
-                    var hit = new ControllerColliderHit { controller = this, collider = c, point = c.bounds.center, moveDirection = motion.normalized, moveLength = motion.magnitude };
+                    var hit = new ControllerColliderHit { collider = c };
                     Scene.Send(gameObject, "OnControllerColliderHit", hit);
                 }
                 if (!Active) return;
@@ -129,23 +111,11 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point, normal;
-        public float distance;
         public Transform transform => collider?.transform;
-        public GameObject gameObject => collider?.gameObject;
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 
     public static class Physics
     {
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = -1) =>
-            Raycast(origin, direction, out RaycastHit _, maxDistance, layerMask);
-
         // The nearest enabled collider (triggers too) the ray enters within maxDistance; rays that
         // start inside a box do not hit it.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = -1)
@@ -170,12 +140,10 @@ namespace UnityEngine
                 }
                 if (miss || b.Contains(origin) || tmin > best) continue;
                 best = tmin;
-                hit = new RaycastHit { collider = c, distance = tmin, point = origin + d * tmin, normal = -d };
+                hit = new RaycastHit { collider = c };
             }
             return hit.collider != null;
         }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity) =>
-            Raycast(ray.origin, ray.direction, out hit, maxDistance);
 
         public static bool Linecast(Vector3 start, Vector3 end) => Linecast(start, end, out RaycastHit _);
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit) =>

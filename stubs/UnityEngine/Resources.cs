@@ -39,15 +39,12 @@ namespace UnityEngine
             }
             return null;
         }
-        public static void UnloadUnusedAssets() { }
     }
 
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
-        public byte[] bytes => data;
         public string text => System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
         public override string ToString() => text;
     }
