@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 a);
-    public delegate void UnityAction<T0, T1>(T0 a, T1 b);
 
     public abstract class UnityEventBase { }
 
@@ -15,19 +14,8 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction a) => calls.Add(a);
-        public void RemoveListener(UnityAction a) => calls.Remove(a);
         public void RemoveAllListeners() => calls.Clear();
-        public int GetListenerCount() => calls.Count;
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
-    }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> a) => calls.Add(a);
-        public void RemoveListener(UnityAction<T0> a) => calls.Remove(a);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 v) { foreach (UnityAction<T0> a in calls.ToArray()) a(v); }
     }
 }
 
@@ -48,38 +36,26 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public Material material;
         public RectTransform rectTransform => (RectTransform)transform;
-        public virtual void SetNativeSize() { }
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
         public Type type;
-        public FillMethod fillMethod;
-        public bool preserveAspect;
         float fill = 1;
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
 
-    public class RawImage : MaskableGraphic { public Texture texture; }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Selectable : EventSystems.UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
     }
 
     public class Button : Selectable
