@@ -18,7 +18,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = Step;
             Time.deltaTime = Step * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.unscaledTime += Step;
