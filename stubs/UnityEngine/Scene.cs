@@ -261,9 +261,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
-    public class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float s) { seconds = s; } }
-    public class WaitForEndOfFrame : YieldInstruction { }
-    public class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -271,7 +268,6 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal float until = float.MinValue;
-        internal bool realtime;
         internal object waitFor;
         internal int lastFrame;
     }
@@ -321,8 +317,7 @@ namespace UnityEngine
                 switch (top.Current)
                 {
                     case IEnumerator nested: c.stack.Push(nested); continue;
-                    case WaitForSeconds w: c.until = Time.time + w.seconds; c.realtime = false; return;
-                    case WaitForSecondsRealtime w: c.until = Time.unscaledTime + w.seconds; c.realtime = true; return;
+                    case WaitForSeconds w: c.until = Time.time + w.seconds; return;
                     case WWW www: c.waitFor = www; return;
                     case Coroutine co: c.waitFor = co; return;
                     default: return; // null, an int, anything else: next frame
@@ -336,7 +331,7 @@ namespace UnityEngine
             {
                 if (c.done || c.lastFrame == Time.frameCount) continue;
                 if (c.owner.destroyed || (c.owner.gameObject != null && c.owner.gameObject.live && !c.owner.gameObject.activeInHierarchy)) { c.done = true; continue; }
-                if ((c.realtime ? Time.unscaledTime : Time.time) < c.until) continue;
+                if (Time.time < c.until) continue;
                 if (c.waitFor is WWW w && !w.isDone) continue;
                 if (c.waitFor is Coroutine co && !co.done) continue;
                 Step(c);
