@@ -36,7 +36,6 @@ public static class GameAttribute
     public static float monsterScoreRate = 1;
 
     //难度等级与速度系数
-    public static int hardLevel;
     public static float speedRate = 1;
 
     public static void SetPassController()
@@ -70,13 +69,11 @@ public static class GameAttribute
     /// </summary>
     public static void SetHardLevel(int n)
     {
-        hardLevel = n;
         speedRate = 1 + Mathf.Min(n, 30) * 0.02f;
     }
 
     public static void LevelHardReset()
     {
-        hardLevel = 0;
         speedRate = 1;
     }
 }
