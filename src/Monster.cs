@@ -15,8 +15,6 @@ public class Monster : Unit {
     int hurt;
     bool isDead;
 
-    public bool IsDead { get { return isDead; } }
-
     void Update()
     {
         if (isBoss && !isDead)
