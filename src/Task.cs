@@ -10,7 +10,6 @@ public class Task
     public string name;
     public string des;
     public int neededCount;
-    public int order;
     public int curProgress;
     public string[] packReward;     // "道具id-数量"
     public TaskStatus curStatus;
@@ -22,7 +21,6 @@ public class Task
         this.name = name;
         this.des = des;
         this.neededCount = neededCount;
-        this.order = order;
         this.curProgress = curProgress;
         this.packReward = packReward;
         this.curStatus = (TaskStatus)status;
