@@ -18,8 +18,6 @@ public class LoginController
         }
     }
 
-    bool loaded;
-
     public void Enter(Action done)
     {
         CoroutineRunner.StartCoroutineRunner(Load(done));
@@ -33,13 +31,10 @@ public class LoginController
         for (int i = 0; i < inits.Length; i++)
         {
             yield return null;
-            if (!loaded)
-                inits[i]();
+            inits[i]();
             ViewLoad.UpdateBar((i + 1f) / inits.Length);
         }
-        if (!loaded)
-            DataLevel.SetCurrentData(DataLevelNormal.Instance);
-        loaded = true;
+        DataLevel.SetCurrentData(DataLevelNormal.Instance);
         yield return null;
         done();
     }
