@@ -27,10 +27,6 @@ public class ViewTeamRelay
         }
         panel.SetActive(true);
         callback = cb;
-        if (TeamRelay.team.Count == 0)
-        {
-            TeamRelay.SetDefaultTeam();
-        }
         List<string> names = new List<string>();
         foreach (int id in TeamRelay.team)
         {
