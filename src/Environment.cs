@@ -12,10 +12,6 @@ public class Environment : MonoBehaviour
     {
         get
         {
-            if (instance == null)
-            {
-                new GameObject("Environment").AddComponent<Environment>();
-            }
             return instance;
         }
     }
