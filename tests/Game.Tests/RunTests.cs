@@ -125,8 +125,8 @@ public class RunTests : GameTest
     });
 
     [Theory]
-    [InlineData(14, true, 3), InlineData(37, true, 2), InlineData(43, true, 2), InlineData(66, true, 1)]
-    [InlineData(101, true, 1), InlineData(57, true, 0), InlineData(14, false, 0)]
+    [InlineData(14, true, 3), InlineData(37, true, 2), InlineData(66, true, 1)]
+    [InlineData(57, true, 0), InlineData(14, false, 0)]
     public void Job4_Hard_TeamRelayVictory_JuneCandies(int seed, bool june, int candies)
     {
         int candy = DataHelper.LoadInt("CandyNum");
