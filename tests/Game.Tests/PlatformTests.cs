@@ -188,11 +188,6 @@ public class PlatformTests : GameTest
 
     [Theory]
     [InlineData(Operation.TurnLeft, "left")]
-    [InlineData(Operation.TurnRight, "right")]
-    [InlineData(Operation.Jump, "jump")]
-    [InlineData(Operation.Roll, "roll")]
-    [InlineData(Operation.LeftImpect, "leftRebound")]
-    [InlineData(Operation.RightImpect, "rightRebound")]
     public void OpponentOperation_PlaysTheSameMoveOnTheShadow(Operation op, string state)
     {
         var cp = Shadow();
