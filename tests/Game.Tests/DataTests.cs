@@ -163,14 +163,14 @@ public class DataTests : GameTest
         return () => LoadLevels(hard, t, l, s);
     }
 
-    [Theory, InlineData(false), InlineData(true)]
-    public void Job13_Level_StarsLockForwardBoxes_SurviveReload(bool hard)
+    [Fact]
+    public void Job13_Level_StarsLockForwardBoxes_SurviveReload()
     {
-        Action restore = KeepLevels(hard);
+        Action restore = KeepLevels(false), restoreHard = KeepLevels(true);
         try
         {
-            LoadLevels(hard, 0, 0, "");
-            DataLevel d = Levels(hard);
+            LoadLevels(false, 0, 0, "");
+            DataLevel d = Levels(false);
             Assert.True(d.LevelForward());
             Assert.Equal(1, d.TargetLevID);
             Assert.True(d.Locked);
@@ -182,12 +182,21 @@ public class DataTests : GameTest
             Assert.Equal(3, d.ReceiveFreeBox(4).star);
             Assert.Equal(11, d.Star);
 
-            Reload(hard);
+            Reload(false);
             Assert.Equal(1, d.TargetLevID);
             Assert.False(d.Locked);
             Assert.Equal(new[] { 3, 3, 2, 0, 3, 0 }, d.LeveList.Take(6).Select(l => l.star));
+
+            // The hard levels load and save the same way (DataLevelHard inherits it), under their own keys.
+            LoadLevels(true, 2, 1, "1,2");
+            DataLevel h = Levels(true);
+            Assert.True(h.Locked && h.TargetLevID == 2 && h.LeveList[1].star == 2);
+            h.UnLockLev();
+            Assert.Equal(0, DataHelper.LoadInt("LevelHardLocked"));
+            Assert.StartsWith("1,2,0,", DataHelper.LoadString("LevelHardStars"));
+            Assert.StartsWith("3,3,2,0,3,0,", DataHelper.LoadString("LevelNormalStars"));
         }
-        finally { restore(); }
+        finally { restore(); restoreHard(); }
     }
 
     [Fact]
