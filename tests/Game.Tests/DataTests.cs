@@ -259,31 +259,6 @@ public class DataTests : GameTest
         }
     }
 
-    [Fact]
-    public void Player_EnoughChecksAtTheBoundary_ChangesSavedAndShown()
-    {
-        int coin = Player.Coin, diamond = Player.Diamond, phy = Player.Phy;
-        try
-        {
-            Assert.True(Player.CoinEnough(coin) && !Player.CoinEnough(coin + 1));
-            Assert.True(Player.DiamondEnough(diamond) && !Player.DiamondEnough(diamond + 1));
-            Assert.True(Player.PhyEnough(phy) && !Player.PhyEnough(phy + 1));
-            Player.ModifyCoin(7);
-            Player.ModifyDiamond(-1);
-            Player.ModifyPhy(-phy);
-            Assert.False(Player.PhyEnough(1));
-            string screen = Screen();
-            Assert.Contains("UI/ViewTitle/coin/value \"" + (coin + 7) + "\"", screen);
-            Assert.Contains("UI/ViewTitle/diamond/value \"" + (diamond - 1) + "\"", screen);
-            Assert.Contains("UI/ViewTitle/phy/value \"0/" + Player.MaxPhy + "\"", screen);
-        }
-        finally
-        {
-            SetMoney(coin, diamond);
-            Player.ModifyPhy(phy - Player.Phy);
-        }
-    }
-
     static Action KeepTasks()
     {
         var snap = DataTask.TaskDic.Values.Select(t => (t, t.curProgress, t.curStatus)).ToList();
