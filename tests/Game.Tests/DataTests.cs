@@ -101,13 +101,11 @@ public class DataTests : GameTest
                 for (byte lv = 1; lv <= 25; lv++)
                 {
                     x.level = lv;
-                    int stats = x.HP + x.ATK + x.ScoreRate + x.maxMP + x.MPUpBound + x.skillValue + x.baseATKNext + x.baseScoreRateNext + x.maxMPNext;
                     Assert.True(lv == 25 ? x.levCast == 0 && x.baseHPNext == 0 : x.levCast > 0 && x.baseHPNext > 0, x.name + lv);
                 }
                 for (byte t = 1; t <= 10; t++)
                 {
                     x.hpLevel = x.atkLevel = x.scoreLevel = t;
-                    int plus = x.plusHP + x.plusATK + x.plusScoreRate + x.plusHPNext + x.plusATKNext + x.plusScoreRateNext;
                     Assert.True(t == 10 ? x.plusHPCast == 0 : x.plusHPCast > 0 && x.plusATKCast > 0 && x.plusScoreRateCast > 0, x.name + t);
                 }
             }
