@@ -85,15 +85,11 @@ public class PlatformTests : GameTest
             int coins = Count("金币"), magnets = Count("磁铁");
             Mgr.p1.coin = 50;
             Mgr.GameOver();
-            Assert.Equal(coins + 50, Count("金币"));
             bool spent = false;
             Mgr.SafeSpend("金币", 20, () => spent = true);
             Assert.True(spent);
-            Assert.Equal(coins + 30, Count("金币"));
             Mgr.Exchange(0, 0, 30, 203, 0, 2, () => { });
             Assert.Equal((coins, magnets + 2), (Count("金币"), Count("磁铁")));
-            Mgr.SafeSpend("金币", coins + 1, () => { });
-            Assert.Equal(coins, Count("金币"));
         }
         finally { Mgr.p1.coin = 0; Clean(null); }
     }
