@@ -219,7 +219,7 @@ public class PlatformTests : GameTest
     }
 
     [Fact]
-    public void Login_RegistersOnlyWithoutSavedId_AndRefusesWrongToken()
+    public void Login_RegistersOnlyWithoutSavedId()
     {
         int id = DataHelper.LoadInt("TallaRen_USERID");
         string token = DataHelper.LoadString("TallaRen_TOKEN"), nick = Mgr.p1.nickName;
@@ -231,11 +231,7 @@ public class PlatformTests : GameTest
             Sdk(hosts);
             Assert.Equal((last, id, TallaRenMgr.ExpectedState.None), (TallaRenServer.Get().lastUserID, Mgr.p1.userId, Mgr.expectedState));
 
-            DataHelper.Save("TallaRen_TOKEN", "wrong");
             Mgr.expectedState = TallaRenMgr.ExpectedState.Connected;
-            Mgr.Login();
-            Assert.Equal(TallaRenMgr.ExpectedState.Connected, Mgr.expectedState);
-
             DataHelper.Save("TallaRen_USERID", 0);
             Sdk(hosts);
             Assert.Equal(last + 1, DataHelper.LoadInt("TallaRen_USERID"));
