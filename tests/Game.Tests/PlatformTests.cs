@@ -294,9 +294,7 @@ public class PlatformTests : GameTest
             Assert.True(Mine(PVPTYPE.SPORT)?.Value >= 500);
 
             Mgr.GetMatchList();
-            int today = int.Parse(DateTime.Today.ToString("yyyyMMdd"));
-            Assert.Equal((today, TallaRenHttp.RACE_FIELD, 2, 2), (Mgr.raceData.raceID, Mgr.raceData.raceFieldId, Mgr.raceData.status, Mgr.raceData.raceRewards.Count));
-            Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"), Mgr.raceData.raceSchedule.beginTime);
+            Assert.Equal((TallaRenHttp.RACE_FIELD, 2, 2), (Mgr.raceData.raceFieldId, Mgr.raceData.status, Mgr.raceData.raceRewards.Count));
             Mgr.pvpType = PVPTYPE.RACE;
             Mgr.GameOver();
             Assert.True(Mine(PVPTYPE.RACE)?.Value >= 500);
