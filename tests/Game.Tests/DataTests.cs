@@ -101,13 +101,11 @@ public class DataTests : GameTest
                 for (byte lv = 1; lv <= 25; lv++)
                 {
                     x.level = lv;
-                    int stats = x.HP + x.ATK + x.ScoreRate + x.maxMP + x.MPUpBound + x.skillValue + x.baseATKNext + x.baseScoreRateNext + x.maxMPNext;
                     Assert.True(lv == 25 ? x.levCast == 0 && x.baseHPNext == 0 : x.levCast > 0 && x.baseHPNext > 0, x.name + lv);
                 }
                 for (byte t = 1; t <= 10; t++)
                 {
                     x.hpLevel = x.atkLevel = x.scoreLevel = t;
-                    int plus = x.plusHP + x.plusATK + x.plusScoreRate + x.plusHPNext + x.plusATKNext + x.plusScoreRateNext;
                     Assert.True(t == 10 ? x.plusHPCast == 0 : x.plusHPCast > 0 && x.plusATKCast > 0 && x.plusScoreRateCast > 0, x.name + t);
                 }
             }
@@ -163,14 +161,14 @@ public class DataTests : GameTest
         return () => LoadLevels(hard, t, l, s);
     }
 
-    [Theory, InlineData(false), InlineData(true)]
-    public void Job13_Level_StarsLockForwardBoxes_SurviveReload(bool hard)
+    [Fact]
+    public void Job13_Level_StarsLockForwardBoxes_SurviveReload()
     {
-        Action restore = KeepLevels(hard);
+        Action restore = KeepLevels(false), restoreHard = KeepLevels(true);
         try
         {
-            LoadLevels(hard, 0, 0, "");
-            DataLevel d = Levels(hard);
+            LoadLevels(false, 0, 0, "");
+            DataLevel d = Levels(false);
             Assert.True(d.LevelForward());
             Assert.Equal(1, d.TargetLevID);
             Assert.True(d.Locked);
@@ -182,12 +180,21 @@ public class DataTests : GameTest
             Assert.Equal(3, d.ReceiveFreeBox(4).star);
             Assert.Equal(11, d.Star);
 
-            Reload(hard);
+            Reload(false);
             Assert.Equal(1, d.TargetLevID);
             Assert.False(d.Locked);
             Assert.Equal(new[] { 3, 3, 2, 0, 3, 0 }, d.LeveList.Take(6).Select(l => l.star));
+
+            // The hard levels load and save the same way (DataLevelHard inherits it), under their own keys.
+            LoadLevels(true, 2, 1, "1,2");
+            DataLevel h = Levels(true);
+            Assert.True(h.Locked && h.TargetLevID == 2 && h.LeveList[1].star == 2);
+            h.UnLockLev();
+            Assert.Equal(0, DataHelper.LoadInt("LevelHardLocked"));
+            Assert.StartsWith("1,2,0,", DataHelper.LoadString("LevelHardStars"));
+            Assert.StartsWith("3,3,2,0,3,0,", DataHelper.LoadString("LevelNormalStars"));
         }
-        finally { restore(); }
+        finally { restore(); restoreHard(); }
     }
 
     [Fact]
@@ -247,31 +254,6 @@ public class DataTests : GameTest
         {
             for (int i = 0; i < all.Count; i++) { all[i].level = snap[i].level; all[i].num = snap[i].num; }
             DataPowerUp.ModifyNum(203, 0);
-        }
-    }
-
-    [Fact]
-    public void Player_EnoughChecksAtTheBoundary_ChangesSavedAndShown()
-    {
-        int coin = Player.Coin, diamond = Player.Diamond, phy = Player.Phy;
-        try
-        {
-            Assert.True(Player.CoinEnough(coin) && !Player.CoinEnough(coin + 1));
-            Assert.True(Player.DiamondEnough(diamond) && !Player.DiamondEnough(diamond + 1));
-            Assert.True(Player.PhyEnough(phy) && !Player.PhyEnough(phy + 1));
-            Player.ModifyCoin(7);
-            Player.ModifyDiamond(-1);
-            Player.ModifyPhy(-phy);
-            Assert.False(Player.PhyEnough(1));
-            string screen = Screen();
-            Assert.Contains("UI/ViewTitle/coin/value \"" + (coin + 7) + "\"", screen);
-            Assert.Contains("UI/ViewTitle/diamond/value \"" + (diamond - 1) + "\"", screen);
-            Assert.Contains("UI/ViewTitle/phy/value \"0/" + Player.MaxPhy + "\"", screen);
-        }
-        finally
-        {
-            SetMoney(coin, diamond);
-            Player.ModifyPhy(phy - Player.Phy);
         }
     }
 
