@@ -43,7 +43,7 @@ public class ControlRecorder
         {
             for (int i = 0; i < data.Count; i++)
             {
-                writer.WriteLine(data[i].Z + "," + data[i].Key);
+                writer.WriteLine(data[i].Z.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + data[i].Key);
             }
         }
         data.Clear();
@@ -79,9 +79,9 @@ public class ControlRecorder
             if (datalines[i].Length > 1)
             {
                 string[] key = datalines[i].Split(new char[] { ',' });
-                // A line without a comma throws here, as does a Z that float.Parse cannot read in
-                // the current culture.
-                data.Add(new ControlData(float.Parse(key[0]), key[1]));
+                // A line without a comma throws here. Z is written and read with a decimal point
+                // whatever the culture.
+                data.Add(new ControlData(float.Parse(key[0], System.Globalization.CultureInfo.InvariantCulture), key[1]));
             }
 
         }

@@ -107,7 +107,7 @@ public class HeroController : MonoBehaviour
         // the parent first, then on the object itself.
         if (Physics.Raycast(self.position + new Vector3(0, 1, -1), backDir, out hit, 50f))
         {
-            if (hit.transform.parent.GetComponent<Unit>()) 
+            if (hit.transform.parent != null && hit.transform.parent.GetComponent<Unit>()) 
             {
                 hit.transform.parent.gameObject.SetActive(false);
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine.UI;
 using System.IO;
 
@@ -31,13 +32,30 @@ public class ImageLoader
         obj.StartCoroutine(loadImage(obj, url));
     }
 
+    // The sprite each Image last got from here; it and its texture are destroyed when replaced.
+    Dictionary<Image, Sprite> loaded = new Dictionary<Image, Sprite>();
+
     IEnumerator loadImage(Image obj, string url)
     {
-        WWW www = new WWW(url);
-        yield return www;
-        Texture2D texture = www.texture;
-        // The full texture is used, with its pivot at the bottom-left corner.
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-        obj.sprite = sprite;
+        using (WWW www = new WWW(url))
+        {
+            yield return www;
+            // A failed download leaves the current sprite unchanged.
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                yield break;
+            }
+            Texture2D texture = www.texture;
+            // The full texture is used, with its pivot at the bottom-left corner.
+            Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+            Sprite old;
+            if (loaded.TryGetValue(obj, out old))
+            {
+                Object.Destroy(old.texture);
+                Object.Destroy(old);
+            }
+            loaded[obj] = sprite;
+            obj.sprite = sprite;
+        }
     }
 }

@@ -118,6 +118,8 @@ public class PVPClassicGenerator
     {
         CoroutineRunner.StopGameRunner();
         ObjectPool.RecoveryAll();
+        // The next match waits for its own list again.
+        isStart = false;
     }
 
     public void ReStart()
@@ -361,8 +363,10 @@ public class PVPClassicGenerator
         if (obstaclesNum >= obsIdList.Length)
         {
             obstaclesNum = 0;
-            // After 50 groups a new list is rolled and sent, and the index starts again at 0.
-            SetObsIdList();
+            // After 50 groups the host (or the local AI match) rolls and sends a new list, and the
+            // index starts again at 0. The guest keeps its list until the host's arrives.
+            if (ViewPVPMatch.pvpMode != PVPMode.RealPVP || TallaRenMgr.instance.isHost)
+                SetObsIdList();
         }
     }
 
@@ -378,7 +382,7 @@ public class PVPClassicGenerator
         foreach (var item in m_List)
         {
             GameObject m_ObsObj = ObjectPool.GetObsObj(item.name);
-            m_ObsObj.transform.position = new Vector3(GameAttribute.lanePos[item.lane], item.posY, item.posZ + offest);
+            m_ObsObj.transform.position = new Vector3(GameAttribute.lanePos[item.lane], item.posY, item.posZ + ost);
         }
     }
 

@@ -169,7 +169,7 @@ public class PVPController : GameController {
 		material_1.shader = Shader.Find("Legacy Shaders/Transparent/Diffuse");
 		material_1.color = new Color(1, 1, 1, 0.48f);
 
-		Material material_2 = model_2.GetComponentInChildren<Renderer>().material;
+		Material material_2 = model_2.GetComponentInChildren<Renderer>(true).material;
 		material_2.shader = Shader.Find("Legacy Shaders/Transparent/Diffuse");
 		material_2.color = new Color(1, 1, 1, 0.48f);
 
@@ -297,7 +297,7 @@ public class PVPController : GameController {
 
     public override void GameQuit()
     {		
-		PVPGenerator.Instance.Stop();
+		PVPClassicGenerator.Instance.Stop();
         base.GameQuit();
         //关闭视图
         ViewHome.Open();

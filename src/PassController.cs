@@ -266,7 +266,7 @@ public class PassController : GameController {
         }
         if (!isAllDead)
         {
-            int dis = mapLength - heroPosZ;
+            int dis = Mathf.Max(0, mapLength - heroPosZ);
             var value = "好可惜!还差" + dis + "米达到终点！\n是否复活？";
             ViewGame.ShowReviveDialog(value);
             return true;

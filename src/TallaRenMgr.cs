@@ -175,6 +175,9 @@ public class TallaRenMgr : MonoBehaviour
 
 	public bool istimedOut;
 
+	// Counts pause changes, so a timeout thread acts only while its own pause lasts.
+	private int pauseCount;
+
 	public bool isGetHost;
 
 	public int roundId;
@@ -216,15 +219,17 @@ public class TallaRenMgr : MonoBehaviour
 
 	private IEnumerator LoadImage(string url, TallaRenMgr.ImgCallback callback)
 	{
-		WWW www = new WWW(url);
-		yield return www;
-		if (www.isDone)
+		using (WWW www = new WWW(url))
 		{
-			Texture2D texture2d = www.texture;
-			Sprite sprite = Sprite.Create(texture2d, new Rect(0f, 0f, (float)texture2d.width, (float)texture2d.height), Vector2.zero);
-			if (callback != null)
+			yield return www;
+			if (www.isDone && string.IsNullOrEmpty(www.error))
 			{
-				callback(ref sprite);
+				Texture2D texture2d = www.texture;
+				Sprite sprite = Sprite.Create(texture2d, new Rect(0f, 0f, (float)texture2d.width, (float)texture2d.height), Vector2.zero);
+				if (callback != null)
+				{
+					callback(ref sprite);
+				}
 			}
 		}
 		yield break;
@@ -651,7 +656,11 @@ public class TallaRenMgr : MonoBehaviour
 
 	private void OnApplicationPause(bool pause)
 	{
-		this.p1.isPause = pause;
+		lock (this)
+		{
+			this.p1.isPause = pause;
+			this.pauseCount++;
+		}
 		JsonData jsonData = new JsonData();
 		jsonData["type"] = 7;
 		jsonData["status"] = ((!pause) ? 0 : 1);
@@ -666,13 +675,17 @@ public class TallaRenMgr : MonoBehaviour
 			}
 			else if (!this.istimedOut && pause)
 			{
+				int count = this.pauseCount;
 				Thread thread = new Thread(() =>
 				{
 					Thread.Sleep(3000);
-					if (this.p1.isPause)
+					lock (this)
 					{
-						this.istimedOut = true;
-						this.LeaveRoom();
+						if (this.p1.isPause && count == this.pauseCount)
+						{
+							this.istimedOut = true;
+							this.LeaveRoom();
+						}
 					}
 				});
 				thread.Start();

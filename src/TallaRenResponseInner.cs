@@ -44,10 +44,10 @@ public class TallaRenResponseInner : TallaRenResponse
                     TallaRenMgr.instance.p1.killcount = tRsp[i].score.extend[1];
                     TallaRenMgr.instance.p1.coin = tRsp[i].score.extend[2];
                 } else if (tRsp [i].userID == TallaRenMgr.instance.p2.userId) {
-                    // Opponent entries with fewer than two extend values are skipped, so a partial
+                    // Opponent entries with fewer than three extend values are skipped, so a partial
                     // score cannot overwrite the opponent's stats. Entries for p1 get no such
                     // check and read extend[0..2] directly.
-                    if (tRsp [i].score.extend_num < 2) {
+                    if (tRsp [i].score.extend_num < 3) {
                         continue;
                     }
                     TallaRenMgr.instance.p2.score = tRsp [i].score.extend [0];
@@ -202,13 +202,13 @@ public class TallaRenResponseInner : TallaRenResponse
     public override int loginResponse (TallaRen.MsLoginRsp tRsp)
     {
         TallaRenMgr.Log ("Callback=>loginResponse" + " userId:" + tRsp.name + " avatar:" + tRsp.avatar);
-        // The status is returned to the SDK unchanged. The expected state is cleared only on
-        // success, while the profile fields are copied later on the main thread.
+        // The status is returned to the SDK unchanged. On success the expected state is cleared
+        // and the profile fields are copied, both on the main thread.
         if (tRsp.status != 0) {
 			UnityEngine.Debug.LogError("TallaRen login is Error");
         } else {
-            TallaRenMgr.instance.expectedState = TallaRenMgr.ExpectedState.None;
             Loom.QueueOnMainThread (() => {
+                TallaRenMgr.instance.expectedState = TallaRenMgr.ExpectedState.None;
                 TallaRenMgr.instance.p1.nickName = tRsp.name;
                 TallaRenMgr.instance.p1.avatar = tRsp.avatar;
             });
@@ -269,16 +269,18 @@ public class TallaRenResponseInner : TallaRenResponse
 
                 TallaRenMgr.instance.p2.userId = tRsp.roomUserInfoList [0].userId;
 
-                // Opponent profile details are fetched over HTTP for that single user ID. The
-                // callback reads data[0] without checking the error argument or whether the list
-                // is empty. The match completes only when the response arrives.
+                // Opponent profile details are fetched over HTTP for that single user ID. A failed
+                // request leaves the profile as it was. The match completes only when the
+                // response arrives.
                 TallaRenHttp.getUserInfoList (TallaRenMgr.instance, (string context, string error) => {
                     UnityEngine.Debug.LogError (context);
-                    LitJson.JsonData data = LitJson.JsonUtil.toObject (context);
-                    LitJson.JsonData users = data ["data"];
-                    LitJson.JsonData user = users [0];
-                    TallaRenMgr.instance.p2.avatar = user["headimgurl"].ToString();
-                    TallaRenMgr.instance.p2.nickName =user["nickname"].ToString(); 
+                    if (string.IsNullOrEmpty (error)) {
+                        LitJson.JsonData data = LitJson.JsonUtil.toObject (context);
+                        LitJson.JsonData users = data ["data"];
+                        LitJson.JsonData user = users [0];
+                        TallaRenMgr.instance.p2.avatar = user["headimgurl"].ToString();
+                        TallaRenMgr.instance.p2.nickName =user["nickname"].ToString(); 
+                    }
                     TallaRenMgr.instance.p2.isEnterRoom = true;
                     TallaRenMgr.instance.MatchFinishCallback();
                 }, new int[1] { TallaRenMgr.instance.p2.userId });

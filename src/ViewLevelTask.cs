@@ -38,7 +38,7 @@ public class ViewLevelTask
 
     static void BuyPack()
     {
-        DataShop.Buy("DDXZ.And.V1.GiftPack3", 0, SimpleClose);
+        DataShop.Buy("DDXZ.And.V1.GiftPack3", 0, Close);
          
     }
 
@@ -79,6 +79,7 @@ public class ViewLevelTask
         if (!isInGame)
         {
             continueLabel.anchoredPosition = new Vector2(0,-220);
+            continueLabel.GetComponent<Text>().color = Color.white;
             btn_buy.SetActive(false);
             price.SetActive(false);
         }
@@ -102,6 +103,10 @@ public class ViewLevelTask
         if(call!=null)
         {
             callBack = call;
+        }
+        else
+        {
+            callBack = null;
         }
     }
     public static void SimpleClose()

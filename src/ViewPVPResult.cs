@@ -74,8 +74,8 @@ public class ViewPVPResult
             Init();
 
         panel.SetActive(true);
-        content.transform.Find("title/text").GetComponent<Text>().text = "上局结算";
         End();
+        content.transform.Find("title/text").GetComponent<Text>().text = "上局结算";
     }
 
     /// <summary>

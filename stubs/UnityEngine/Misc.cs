@@ -162,12 +162,14 @@ namespace UnityEngine
     }
 
     // Fetches file:// and http(s):// URLs when made; done by the next frame.
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         public readonly string url;
         public byte[] bytes { get; private set; } = new byte[0];
         public bool isDone => true;
+        // Null on success; the reason when the fetch failed or the server answered an error status.
+        public string error { get; private set; }
 
         // A failed fetch leaves no bytes.
         public WWW(string url)
@@ -176,10 +178,18 @@ namespace UnityEngine
             try
             {
                 if (url.StartsWith("file://")) bytes = File.ReadAllBytes(new Uri(url).LocalPath);
-                else bytes = http.GetAsync(url).Result.Content.ReadAsByteArrayAsync().Result;
+                else
+                {
+                    HttpResponseMessage answer = http.GetAsync(url).Result;
+                    if (!answer.IsSuccessStatusCode) error = (int)answer.StatusCode + " " + answer.ReasonPhrase;
+                    bytes = answer.Content.ReadAsByteArrayAsync().Result;
+                }
             }
-            catch (Exception) { }
+            catch (Exception e) { error = e.Message; }
         }
+
+        // The whole answer is read in the constructor; nothing is left to release.
+        public void Dispose() { }
 
         // A PNG gives its size; anything else gives Unity's 8x8 "missing" texture.
         public Texture2D texture

@@ -318,6 +318,25 @@ public class PlatformTests : GameTest
     }
 
     [Fact]
+    public void Pause_TimesOutThreeSecondsAfterTheLastPause_NotAnEarlierOne()
+    {
+        MethodInfo pause = typeof(TallaRenMgr).GetMethod("OnApplicationPause", BindingFlags.NonPublic | BindingFlags.Instance);
+        try
+        {
+            Mgr.isPlaying = true;
+            pause.Invoke(Mgr, new object[] { true });
+            pause.Invoke(Mgr, new object[] { false });
+            System.Threading.Thread.Sleep(1500);
+            pause.Invoke(Mgr, new object[] { true });
+            System.Threading.Thread.Sleep(2000);
+            Assert.False(Mgr.istimedOut);
+            System.Threading.Thread.Sleep(1500);
+            Assert.True(Mgr.istimedOut);
+        }
+        finally { Mgr.isPlaying = false; pause.Invoke(Mgr, new object[] { false }); Clean(null); }
+    }
+
+    [Fact]
     public void Images_LoadFromFileUrl_AndLoopback()
     {
         byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAMAAAACCAIAAAASFvFNAAAAEElEQVR4nGP4z8AAQQxwFgBB0gX7h/C5SAAAAABJRU5ErkJggg==");
@@ -332,8 +351,12 @@ public class PlatformTests : GameTest
             Assert.Equal((3f, 2f), (img.sprite.rect.width, img.sprite.rect.height));
             Sprite loaded = img.sprite;
             ImageLoader.getInstance().load(img, "");
+            ImageLoader.getInstance().load(img, new Uri(file + ".gone").AbsoluteUri);
             Wait(0.1f);
             Assert.Same(loaded, img.sprite);
+            ImageLoader.getInstance().load(img, new Uri(file).AbsoluteUri);
+            Wait(0.1f);
+            Assert.True(loaded == null && loaded.texture == null && img.sprite != null);
 
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -343,6 +366,9 @@ public class PlatformTests : GameTest
             http.Start();
             http.GetContextAsync().ContinueWith(t => { t.Result.Response.OutputStream.Write(png); t.Result.Response.Close(); });
             Sprite got = null;
+            Mgr.SetSprite(new Uri(file + ".gone").AbsoluteUri, (ref Sprite s) => got = s);
+            Wait(0.1f);
+            Assert.Null(got);
             Mgr.SetSprite(url + "head.png", (ref Sprite s) => got = s);
             Wait(0.1f);
             Assert.Equal((3, 2), (got.texture.width, got.texture.height));

@@ -189,6 +189,25 @@ public class RunTests : GameTest
     }
 
     [Fact]
+    public void Pass_TaskGiftPackPaidInGame_ClosesIntoTheRun() => Run(() =>
+    {
+        Levels(0);
+        NetTimeUtil.isBlack = AndroidInterface.TestPaid = true;
+        Click(Home + "pass", 1);
+        Click(M + "btn_normal");
+        Click(M + "list/level_0", 1);
+        Click(Task, 3);
+        Click("UI/ViewLevelTask/content/buy");
+        Click("UI/ViewPayBox/content/btn_sms", 1);
+        Assert.False(Shows("UI/ViewLevelTask/"));
+        float z = HeroAgent.heroPos.z;
+        Wait(1);
+        Assert.True(Time.timeScale == 1 && HeroAgent.heroPos.z > z, "z " + z);
+        Click(PauseBtn);
+        Click(Pause + "btn_quit", 1);
+    }, () => NetTimeUtil.isBlack = AndroidInterface.TestPaid = false);
+
+    [Fact]
     public void Pass_BossLevel_EndsOnBossKill_ScoreStops() => Run(() =>
     {
         Levels(4);
@@ -304,6 +323,41 @@ public class RunTests : GameTest
             Assert.True(GameAttribute.CurLevelID > 0);
         }, () => GameAttribute.CurLevelID = lev);
     }
+
+    [Fact]
+    public void PVPGuest_WaitsForTheHostsCourse_PlacesItAtTheHostsOffset_NeverRollsItsOwn() => Run(() =>
+    {
+        StartPVP();
+        ViewPVPMatch.pvpAI.p2_end = true;
+        TallaRenMgr.instance.p2.score = -1000;
+        Until(() => Shows(PvpOk + " [button]"), 5);
+        if (Shows(Gift + "btn_close")) Click(Gift + "btn_close");
+        BackHome(PvpOk);
+        var gen = PVPClassicGenerator.Instance;
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        Func<string, object> field = n => typeof(PVPClassicGenerator).GetField(n, flags).GetValue(gen);
+        ViewPVPMatch.pvpMode = PVPMode.RealPVP;
+        TallaRenMgr.instance.isHost = false;
+        try
+        {
+            gen.Build();
+            Wait(0.2f);
+            Assert.False((bool)field("isStart"));
+            gen.Stop();
+            int id = LevelFragment.GetFragmentGroupByType(1)[0];
+            var list = new LitJson.JsonData();
+            list["type"] = 3;
+            for (int i = 0; i < 50; i++) list["id" + i] = id;
+            gen.GetObsIdList(list.ToJson());
+            gen.GenerateObstaclesByHostMsg("{\"id\":" + id + ",\"offset\":210}");
+            Obs first = LevelFragment.GetFragment(id)[0];
+            Assert.Equal(first.posZ + 210, GameObject.Find(first.name).transform.position.z);
+            typeof(PVPClassicGenerator).GetField("obstaclesNum", flags).SetValue(gen, 49);
+            typeof(PVPClassicGenerator).GetMethod("ObstaclesGenerator", flags).Invoke(gen, null);
+            Assert.All((int[])field("obsIdList"), v => Assert.Equal(id, v));
+        }
+        finally { gen.Stop(); ViewPVPMatch.pvpMode = PVPMode.FakePVP; }
+    });
 
     [Fact]
     public void Job7_Hud_Pause_PowerUps_Hp_Restart_Quit() => Run(() =>

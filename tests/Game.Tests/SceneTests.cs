@@ -247,6 +247,19 @@ public class SceneTests : GameTest
     }
 
     [Fact]
+    public void HeroDie_BackwardRayHidesTheUnitBehind_EvenAtTheSceneRoot() => InRun(() =>
+    {
+        var crate = new GameObject("crate");
+        crate.AddComponent<BoxCollider>();
+        crate.AddComponent<Unit>();
+        crate.transform.position = HeroPos + new Vector3(0, 1, -2.5f);
+        Ctl.PlayDie();
+        Wait(0.4f);
+        Assert.False(crate.activeSelf);
+        UnityEngine.Object.Destroy(crate);
+    });
+
+    [Fact]
     public void Swipes_AngleRanges_LaneBounds_ReversedUntilDizzinessEnds_RollUnderABar()
     {
         InRun(() =>
