@@ -229,12 +229,7 @@ public class RunTests : GameTest
     [Fact]
     public void Job5_Classic_RunResult() => Run(() =>
     {
-        StartPVP();
-        ViewPVPMatch.pvpAI.p2_end = true;
-        TallaRenMgr.instance.p2.score = -1000;
-        Until(() => Shows(PvpOk + " [button]"), 5);
-        if (Shows(Gift + "btn_close")) Click(Gift + "btn_close");
-        BackHome(PvpOk);
+        PVPWonAtOnce();
         Levels(4);
         int phy = Player.Phy, coin = Player.Coin;
         Click(Home + "classic", 1);
@@ -250,6 +245,17 @@ public class RunTests : GameTest
         Assert.Equal(coin + cc.coin, Player.Coin);
         BackHome();
     });
+
+    // A versus match that ends as soon as it starts, through its result screen back home.
+    static void PVPWonAtOnce()
+    {
+        StartPVP();
+        ViewPVPMatch.pvpAI.p2_end = true;
+        TallaRenMgr.instance.p2.score = -1000;
+        Until(() => Shows(PvpOk + " [button]"), 5);
+        if (Shows(Gift + "btn_close")) Click(Gift + "btn_close");
+        BackHome(PvpOk);
+    }
 
     static void StartPVP(bool rank = false)
     {
@@ -327,12 +333,7 @@ public class RunTests : GameTest
     [Fact]
     public void PVPGuest_WaitsForTheHostsCourse_PlacesItAtTheHostsOffset_NeverRollsItsOwn() => Run(() =>
     {
-        StartPVP();
-        ViewPVPMatch.pvpAI.p2_end = true;
-        TallaRenMgr.instance.p2.score = -1000;
-        Until(() => Shows(PvpOk + " [button]"), 5);
-        if (Shows(Gift + "btn_close")) Click(Gift + "btn_close");
-        BackHome(PvpOk);
+        PVPWonAtOnce();
         var gen = PVPClassicGenerator.Instance;
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
         Func<string, object> field = n => typeof(PVPClassicGenerator).GetField(n, flags).GetValue(gen);
