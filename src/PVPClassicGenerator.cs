@@ -59,7 +59,7 @@ public class PVPClassicGenerator
 
     public void GetObsIdList(string msg)
     {
-        LitJson.JsonData jd = LitJson.JsonUtil.toObject(msg);
+        LitJson.JsonData jd = LitJson.JsonMapper.ToObject(msg);
 
         for (int i = 0; i < obsIdList.Length; i++)
         {
@@ -374,7 +374,7 @@ public class PVPClassicGenerator
     {
         Debug.LogError(msg);
 
-        LitJson.JsonData jd = LitJson.JsonUtil.toObject(msg);
+        LitJson.JsonData jd = LitJson.JsonMapper.ToObject(msg);
         int obsid = int.Parse(jd["id"].ToString());
         int ost = int.Parse(jd["offset"].ToString());
 

@@ -25,7 +25,7 @@ public class TallaRenControlPlayer : ControlPlayerBase
     //接收服务器发过来的指令
     public void GetOperationMsg(string msg)
     {
-		LitJson.JsonData jo = LitJson.JsonUtil.toObject(msg);
+		LitJson.JsonData jo = LitJson.JsonMapper.ToObject(msg);
         // Requires an integer "operation"; a missing or non-numeric value throws out of this
         // method. Codes: 0/1 turn, 2 jump, 3 roll, 4/5 impact ±1, 6 slow, 7/8 enable/disable, 9
         // evolve, 10 degenerate. Other codes are ignored, and these codes must match the sender's.

@@ -522,7 +522,7 @@ public class TallaRenMgr : MonoBehaviour
 	public void ReceiveMsg(string msg)
 	{
 		TallaRenMgr.Log("<<Rece>> " + msg);
-		JsonData jsonData = JsonUtil.toObject(msg);
+		JsonData jsonData = JsonMapper.ToObject(msg);
 		int num = int.Parse(jsonData["type"].ToString());
 		switch (num)
 		{
@@ -698,7 +698,7 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getMyBag(this, APPKEY, this.p1.userId, GAMEID, this.p1.token, delegate(string result, string error)
 		{
 			Debug.LogError(result);
-			JsonData jsonData = JsonUtil.toObject(result);
+			JsonData jsonData = JsonMapper.ToObject(result);
 			JsonData jsonData2 = jsonData["data"];
 			JsonData jsonData3 = jsonData2["products"];
 			foreach (JsonData jsonData4 in jsonData3)
@@ -717,7 +717,7 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getMyBag(this, APPKEY, this.p1.userId, GAMEID, this.p1.token, delegate(string result, string error)
 		{
 			Debug.LogError(result);
-			JsonData jsonData = JsonUtil.toObject(result);
+			JsonData jsonData = JsonMapper.ToObject(result);
 			JsonData jsonData2 = jsonData["data"];
 			JsonData jsonData3 = jsonData2["products"];
 			foreach (JsonData jsonData4 in jsonData3)
@@ -770,10 +770,10 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getPointRaceRankList(this, this.p1.userId, GAMEID, this.raceData.raceID, delegate(string response, string errorResponse)
 		{
 			Debug.LogError("请求成功：" + response + "\n请求失败：" + errorResponse);
-			JsonData jsonData = JsonUtil.toObject(response);
+			JsonData jsonData = JsonMapper.ToObject(response);
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
-			JsonData jsonData2 = JsonUtil.toObject(text);
+			JsonData jsonData2 = JsonMapper.ToObject(text);
 			JsonData jsonData3 = jsonData2["data"];
 			JsonData jsonData4 = jsonData3["rank_list"];
 			foreach (JsonData jsonData5 in jsonData4)
@@ -795,7 +795,7 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getItemRank(this, delegate(string result, string error)
 		{
 			Debug.LogError(result);
-			JsonData jsonData = JsonUtil.toObject(result);
+			JsonData jsonData = JsonMapper.ToObject(result);
 			JsonData jsonData2 = jsonData["data"];
 			JsonData jsonData3 = jsonData2["ranks"];
 			foreach (JsonData jsonData4 in jsonData3)
@@ -853,10 +853,10 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getPointTimeStatus(this, this.p1.userId, this.raceData.raceID, delegate(string response, string errorResponse)
 		{
 			Debug.LogError("请求成功：" + response + "请求失败：" + errorResponse);
-			JsonData jsonData = JsonUtil.toObject(response);
+			JsonData jsonData = JsonMapper.ToObject(response);
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
-			JsonData jsonData2 = JsonUtil.toObject(text);
+			JsonData jsonData2 = JsonMapper.ToObject(text);
 			JsonData jsonData3 = jsonData2["data"];
 			int num = int.Parse(jsonData3["status"].ToString());
 			this.raceData.status = num;
@@ -872,10 +872,10 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getAwardStatus(this, this.p1.userId, GAMEID, this.raceData.raceID, delegate(string response, string errorResponse)
 		{
 			Debug.LogError("请求成功：" + response + "请求失败：" + errorResponse);
-			JsonData jsonData = JsonUtil.toObject(response);
+			JsonData jsonData = JsonMapper.ToObject(response);
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
-			JsonData jsonData2 = JsonUtil.toObject(text);
+			JsonData jsonData2 = JsonMapper.ToObject(text);
 			JsonData jsonData3 = jsonData2["data"];
 			int num = int.Parse(jsonData3["is_received"].ToString());
 			if (num == 0)
@@ -890,11 +890,11 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getAward(this, this.p1.userId, GAMEID, this.raceData.raceID, delegate(string response, string errorResponse)
 		{
 			Debug.Log("请求成功：" + response + "请求失败：" + errorResponse);
-			JsonData jsonData = JsonUtil.toObject(response);
+			JsonData jsonData = JsonMapper.ToObject(response);
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
 			Debug.LogError(text);
-			JsonData jsonData2 = JsonUtil.toObject(text);
+			JsonData jsonData2 = JsonMapper.ToObject(text);
 			JsonData jsonData3 = jsonData2["data"];
 			string text2 = jsonData3["errno"].ToString();
 			if (text2 == "200")
@@ -919,7 +919,7 @@ public class TallaRenMgr : MonoBehaviour
 		TallaRenHttp.getMatchList(this, GAMEID, delegate(string response, string errorResponse)
 		{
 			Debug.LogError("请求成功：" + response + "请求失败：" + errorResponse);
-			JsonData jsonData = JsonUtil.toObject(response);
+			JsonData jsonData = JsonMapper.ToObject(response);
 			JsonData jsonData2 = jsonData["data"];
 			JsonData data = jsonData2[0];
 			this.raceData.startTime = data["startTime"].ToString();

@@ -275,7 +275,7 @@ public class TallaRenResponseInner : TallaRenResponse
                 TallaRenHttp.getUserInfoList (TallaRenMgr.instance, (string context, string error) => {
                     UnityEngine.Debug.LogError (context);
                     if (string.IsNullOrEmpty (error)) {
-                        LitJson.JsonData data = LitJson.JsonUtil.toObject (context);
+                        LitJson.JsonData data = LitJson.JsonMapper.ToObject (context);
                         LitJson.JsonData users = data ["data"];
                         LitJson.JsonData user = users [0];
                         TallaRenMgr.instance.p2.avatar = user["headimgurl"].ToString();

@@ -8,7 +8,7 @@ namespace TallaRen
 
 		public OnlineHost(string hostJson)
 		{
-			this.hostJson = JsonUtil.toObject(hostJson);
+			this.hostJson = JsonMapper.ToObject(hostJson);
 		}
 
 		string IHost.getOpen()

@@ -27,7 +27,7 @@ namespace TallaRen
 			
 			try {
                 
-                LitJson.JsonData jo = LitJson.JsonUtil.toObject(source);
+                LitJson.JsonData jo = LitJson.JsonMapper.ToObject(source);
 				string action = (string)jo["action"] ;
                 // These first four branches do not return, so the remaining comparisons still run.
                 // None of them can match the same action again.
