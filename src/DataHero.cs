@@ -161,7 +161,7 @@ public class DataHero
     {
         // This checks the hero whose list index is HeroAgent.ID, so the id and the list index are
         // assumed to be the same.
-        HeroInfo heroInfo = heroList[(int)HeroAgent.ID];
+        HeroInfo heroInfo = heroList[HeroAgent.ID];
         // Every fifth level (levels 4, 9, 14, 19, 24) is paid in diamonds; all others are paid in
         // coins. A zero cost means the hero is at max level and cannot go up.
         if (heroInfo.level % 5 == 4)
@@ -182,7 +182,7 @@ public class DataHero
     }
     public static bool AttCanUp()
     {
-        HeroInfo heroInfo = heroList[(int)HeroAgent.ID];
+        HeroInfo heroInfo = heroList[HeroAgent.ID];
 
         // Each talent follows the same rule as HeroCanUp: levels 4 and 9 cost diamonds, the rest
         // cost coins. This returns true if any one of the three talents can be upgraded.
@@ -293,7 +293,7 @@ public class DataHero
     public static void OneKeyFullLevel(int id)
     {
         HeroInfo heroInfo = heroList[id];
-        heroInfo.level = (byte)25;
+        heroInfo.level = 25;
         Save();
     }
     public static void OneKeyFullADVLevel(int id)
@@ -360,7 +360,7 @@ public class HeroInfo
     public int maxScorePlus;
     public HeroInfo(int id, string name, string talentDes, string skillDes,
         int maxHP, int maxATK, int maxScorePlus, int mpRate, int[] hpArr, int[] mpArr,
-        int[] atkArr, int[] scorePlusArr, int[] skillArr, int[] plusHPArr,
+        int[] atkArr, int[] scoreArr, int[] skillArr, int[] plusHPArr,
         int[] plusATKArr, int[] plusScoreArr, int[] levelCast, int[] plusLevCast)
     {
         this.id = id;
@@ -374,7 +374,7 @@ public class HeroInfo
         this.hpArr = hpArr;
         this.mpArr = mpArr;
         this.atkArr = atkArr;
-        this.scoreArr = scorePlusArr;
+        this.scoreArr = scoreArr;
         this.skillArr = skillArr;
         this.plusHPArr = plusHPArr;
         this.plusATKArr = plusATKArr;
@@ -449,7 +449,7 @@ public class HeroInfo
     {
         get
         {
-            return plusHPArr[(int)hpLevel];
+            return plusHPArr[hpLevel];
         }
 
     }
@@ -529,7 +529,7 @@ public class HeroInfo
     {
         get
         {
-            return plusATKArr[(int)atkLevel];
+            return plusATKArr[atkLevel];
         }
     }
     public int plusATKNext
@@ -577,7 +577,7 @@ public class HeroInfo
     {
         get
         {
-            return plusScoreArr[(int)scoreLevel];
+            return plusScoreArr[scoreLevel];
         }
     }
     public int plusScoreRateNext
@@ -619,7 +619,7 @@ public class HeroInfo
         get
         {
             // 满级的 就是没钱升级.. 其他的可以升..
-            return (int)level < 25 ? levelCast[level] : 0;
+            return level < 25 ? levelCast[level] : 0;
         }
     }
     /// <summary>
@@ -770,8 +770,7 @@ public class DataJuneDay : MonoBehaviour
             // Claiming spends the candies: the needed count is taken off the shared total. For
             // example, 120 candies minus the 30-candy task leaves 90, which can move other
             // unclaimed tasks back to unfinished.
-            int num = - task.neededCount;
-            CheckCandyTask(num);
+            CheckCandyTask(-task.neededCount);
         }
         // 发奖
         string[] packReward = task.packReward;

@@ -7,7 +7,7 @@ public class Player
 {
     static Hashtable settings;
 
-    static int Start(string key)
+    static int Setting(string key)
     {
         if (settings == null)
         {
@@ -16,10 +16,10 @@ public class Player
         return int.Parse(settings[key].ToString());
     }
 
-    public static int Coin { get { return DataHelper.LoadInt("Coin", Start("coin")); } }
-    public static int Diamond { get { return DataHelper.LoadInt("Diamond", Start("diamond")); } }
-    public static int Phy { get { return DataHelper.LoadInt("Phy", Start("phy")); } }
-    public static int MaxPhy { get { return Start("maxPhy"); } }
+    public static int Coin { get { return DataHelper.LoadInt("Coin", Setting("coin")); } }
+    public static int Diamond { get { return DataHelper.LoadInt("Diamond", Setting("diamond")); } }
+    public static int Phy { get { return DataHelper.LoadInt("Phy", Setting("phy")); } }
+    public static int MaxPhy { get { return Setting("maxPhy"); } }
 
     public static bool CoinEnough(int value)
     {

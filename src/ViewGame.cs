@@ -673,7 +673,6 @@ public class ViewGame
 
     private static int getIndex(int id)
     {
-        int index = -1;
         for (int i = 0; i < curPowerUpItemList.Count; i++)
         {
             if (curPowerUpItemList[i].name == string.Empty + id)
@@ -681,7 +680,7 @@ public class ViewGame
                 return i;
             }
         }
-        return index;
+        return -1;
     }
 
     public static void RemovePowerUpIcon(int id)
@@ -691,8 +690,7 @@ public class ViewGame
         GameObject.Destroy(curPowerUpItemList[getIndex(id)]);
         curPowerUpItemList.RemoveAt(getIndex(id));
 
-        int i = 0;
-        for (i = 0; i < curPowerUpItemList.Count; i++)
+        for (int i = 0; i < curPowerUpItemList.Count; i++)
         {
             // Survivors are repacked 95 units apart, as AddPowerUpIcon places new icons.
             curPowerUpItemList[i].transform.localPosition = new Vector3(95 * i, 0, 0);

@@ -386,7 +386,7 @@ public class ViewHome
 		ViewMap.Init();
 		panel.transform.Find("right").GetComponent<RectTransform>().DOAnchorPosX(100, time);
 		panel.transform.Find("left").GetComponent<RectTransform>().DOAnchorPosX(-100, time);
-		yield return new WaitForSeconds(0.2f);
+		yield return new WaitForSeconds(time);
 		panel.SetActive(false);
 		Environment.Instance.FadeToMap();
 		yield return new WaitForSeconds(0.6f);

@@ -79,14 +79,14 @@ public class ViewJuneDay:MonoBehaviour
             var pack = item.packReward;
             // Each reward entry reads "icon-count", and at least two entries are read. For
             // example, "3-100" shows icon 3 with x100.
-            var val00 = int.Parse(pack[0].Split('-')[0]);
+            var icon0 = int.Parse(pack[0].Split('-')[0]);
             var num0 = int.Parse(pack[0].Split('-')[1]);
-            var val01 = int.Parse(pack[1].Split('-')[0]);
+            var icon1 = int.Parse(pack[1].Split('-')[0]);
             var num1 = int.Parse(pack[1].Split('-')[1]);
             
             item_tran.transform.Find("value").GetComponent<Text>().text = item.name +":"+ item.curProgress + "/" + item.neededCount;
-            item_tran.transform.Find("icon_0").GetComponent<Image>().sprite = GameRes.GetIcon(val00);
-            item_tran.transform.Find("icon_1").GetComponent<Image>().sprite = GameRes.GetIcon(val01);
+            item_tran.transform.Find("icon_0").GetComponent<Image>().sprite = GameRes.GetIcon(icon0);
+            item_tran.transform.Find("icon_1").GetComponent<Image>().sprite = GameRes.GetIcon(icon1);
             item_tran.transform.Find("num_0").GetComponent<Text>().text = "x" + num0;
             item_tran.transform.Find("num_1").GetComponent<Text>().text = "x" + num1;
             // Slots are reused on every refresh, so old handlers are cleared before the status

@@ -37,7 +37,6 @@ public class ViewJuneSign : MonoBehaviour
         Transform day;
         for (i = 0; i < 5; i++)
         {
-            DataJuneSign.JuneSignItem data = DataJuneSign.JuneDayDic[i];
             day = panel.transform.Find("sign_panel/day_" + (i + 1));
 
             //签到状态隐藏

@@ -74,7 +74,7 @@ public class ViewLegendary
             {
                 temp = GameObject.Instantiate<GameObject>(item);
                 temp.transform.SetParent(itemParent);
-                temp.transform.localScale = new Vector3(1, 1, 1);
+                temp.transform.localScale = Vector3.one;
                 temp.transform.localRotation = Quaternion.identity;
                 temp.transform.localPosition = Vector3.zero;
                

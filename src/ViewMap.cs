@@ -15,7 +15,7 @@ public class ViewMap
 
     static DataLevel Data
     {
-        get { return isHard ? (DataLevel)DataLevelHard.Instance : DataLevelNormal.Instance; }
+        get { return isHard ? DataLevelHard.Instance : DataLevelNormal.Instance; }
     }
 
     /// <summary>
