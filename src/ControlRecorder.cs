@@ -23,7 +23,7 @@ public class ControlRecorder
         }
         if(lvid==string.Empty)
         {
-            lvid=string.Concat(GameAttribute.CurLevelID, string.Empty, (int)GameAttribute.gameType);
+            lvid=string.Concat(GameAttribute.CurLevelID, (int)GameAttribute.gameType);
             Debug.LogError("Recording... lvid="+lvid);
         }
         data.Add(new ControlData(z,key));
@@ -58,10 +58,10 @@ public class ControlRecorder
     {
         if (lvid == string.Empty)
         {
-            lvid = string.Concat(GameAttribute.CurLevelID, string.Empty, (int)GameAttribute.gameType);
+            lvid = string.Concat(GameAttribute.CurLevelID, (int)GameAttribute.gameType);
         }
-        TextAsset folder = Resources.Load<TextAsset>("ControlData/ControlData_Level" + lvid);
-        if (folder == null)
+        TextAsset file = Resources.Load<TextAsset>("ControlData/ControlData_Level" + lvid);
+        if (file == null)
         {
             Debug.LogError("file not found id=" + lvid);
             lvid = string.Empty;
@@ -72,7 +72,7 @@ public class ControlRecorder
         
         // Splitting on both '\n' and '\r' leaves empty entries for CRLF files; the length check
         // below skips them.
-        string[] datalines = folder.text.Split(new char[] { '\n', '\r' });
+        string[] datalines = file.text.Split(new char[] { '\n', '\r' });
         
         for (int i = 0; i < datalines.Length; i++)
         {

@@ -48,7 +48,7 @@ public class CrossRoad :Unit
         }
         string ca = car[Random.Range(0, car.Length)];
         GameObject cap = ObjectPool.GetEnvObj(ca);
-        bool isLeft = Random.Range(0, 2) == 0 ? true : false;
+        bool isLeft = Random.Range(0, 2) == 0;
         // Cars start at x = ±12, just outside the checked span, and cross to the other side in 4
         // s, speeding up with InCubic.
         if (isLeft)

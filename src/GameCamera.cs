@@ -39,7 +39,7 @@ public class GameCamera : MonoBehaviour
 
     void Start()
     {
-        instance = this.GetComponent<GameCamera>();
+        instance = this;
         self = this.transform;
         mainCamera = Camera.main;
 

@@ -81,7 +81,7 @@ public class PVPClassicGenerator
         for (int i = 0; i < obsIdList.Length; i++)
         {
             obsIdList[i] = RandomID(i);
-            jd["id" + i] = (int)obsIdList[i];
+            jd["id" + i] = obsIdList[i];
         }
 
         string content = jd.ToJson();

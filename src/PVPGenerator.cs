@@ -87,7 +87,7 @@ public  class PVPGenerator{
         // The first fragment is always 500, 501 or 502. The rest draw from segData at index 3
         // onward, since the upper bound of the integer Random.Range is exclusive.
         fragmentArr[0] = 500 + Random.Range(0, 3);
-        for (int i = 1; i < 10; i++)
+        for (int i = 1; i < fragmentArr.Length; i++)
         {
             fragmentArr[i] = segData[Random.Range(3, segData.Length)];
         }

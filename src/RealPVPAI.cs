@@ -19,7 +19,7 @@ public class RealPVPAI : PVPAI
     float login_timeout_timer = 0;
     float start_time;
     float match_timeout = 15;//15秒如果没匹配到人，就结束匹配 返回false
-    float match_timeout_timer = 0;
+    float match_start_time = 0;
     bool matchEnd;
     bool matchSuccess;
     UnityAction callback_fail;
@@ -56,8 +56,7 @@ public class RealPVPAI : PVPAI
                 callback_success();
             }
         });
-        // This holds the start timestamp, not an elapsed time.
-        match_timeout_timer = Time.realtimeSinceStartup;
+        match_start_time = Time.realtimeSinceStartup;
         while (!matchEnd)
         {
             yield return new WaitForSeconds(0.5f);
@@ -85,7 +84,7 @@ public class RealPVPAI : PVPAI
 
             // The 15-second limit counts real time from the first join, so timeScale does not
             // affect it.
-            if (Time.realtimeSinceStartup - match_timeout_timer >= match_timeout)
+            if (Time.realtimeSinceStartup - match_start_time >= match_timeout)
             {
                 matchEnd = true;
                 matchSuccess = false;
