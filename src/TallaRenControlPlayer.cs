@@ -32,25 +32,25 @@ public class TallaRenControlPlayer : ControlPlayerBase
         int operation = int.Parse(jo["operation"].ToString());
         switch (operation)
         {
-            case 2:
+            case (int)Operation.Jump:
                 controller.Jump();
                 break;
-            case 3:
+            case (int)Operation.Roll:
                 controller.Roll();
                 break;
-            case 0:
+            case (int)Operation.TurnLeft:
                 controller.TurnLeft();
                 break;
-            case 1:
+            case (int)Operation.TurnRight:
                 controller.TurnRight();
                 break;
-            case 6:
+            case (int)Operation.SlowDown:
                 controller.SetSlowDown();
                 break;
-            case 4:
+            case (int)Operation.LeftImpect:
                 controller.Impact(1);
                 break;
-            case 5:
+            case (int)Operation.RightImpect:
                 controller.Impact(-1);
                 break;
             case 7:

@@ -225,14 +225,13 @@ public class TallaRenMgr : MonoBehaviour
 			if (www.isDone && string.IsNullOrEmpty(www.error))
 			{
 				Texture2D texture2d = www.texture;
-				Sprite sprite = Sprite.Create(texture2d, new Rect(0f, 0f, (float)texture2d.width, (float)texture2d.height), Vector2.zero);
+				Sprite sprite = Sprite.Create(texture2d, new Rect(0f, 0f, texture2d.width, texture2d.height), Vector2.zero);
 				if (callback != null)
 				{
 					callback(ref sprite);
 				}
 			}
 		}
-		yield break;
 	}
 
 	public void ResetState()
@@ -285,7 +284,6 @@ public class TallaRenMgr : MonoBehaviour
 		}, "提示");
 		yield return new WaitForSeconds(delay);
 		Application.Quit();
-		yield break;
 	}
 
 	private void MatVSEngineInit()
@@ -313,7 +311,6 @@ public class TallaRenMgr : MonoBehaviour
 		{
 			Debug.LogError("tallaRenEngine.getHostList is error");
 		}
-		yield break;
 	}
 
 	public void RegisterUser()
@@ -328,14 +325,12 @@ public class TallaRenMgr : MonoBehaviour
 	public void Login()
 	{
 		TallaRenMgr.Log("Login");
-		int num;
 		if (!this.isMiguPlatform)
 		{
 			this.p1.userId = DataHelper.LoadInt("TallaRen_USERID", 0);
 			this.p1.token = DataHelper.LoadString("TallaRen_TOKEN", string.Empty);
 		}
-		num = this.tallaRenEngine.login(GAMEID, 1, APPKEY, this.p1.userId, this.p1.token);
-		if (num != 0)
+		if (this.tallaRenEngine.login(GAMEID, VERSION, APPKEY, this.p1.userId, this.p1.token) != 0)
 		{
 			Debug.LogError("tallaRenEngine.login is error");
 		}
@@ -347,22 +342,20 @@ public class TallaRenMgr : MonoBehaviour
 		if (!this.p1.isEnterRoom)
 		{
 			TallaRenMgr.Log("JoinRoom");
-			int num = 0;
+			int fieldId = 0;
 			switch (this.pvpType)
 			{
 			case PVPTYPE.FREE:
-				num = fieldId_Free;
+				fieldId = fieldId_Free;
 				break;
 			case PVPTYPE.SPORT:
-				num = fieldId_Sport;
+				fieldId = fieldId_Sport;
 				break;
 			case PVPTYPE.RACE:
-				num = this.raceData.raceFieldId;
+				fieldId = this.raceData.raceFieldId;
 				break;
 			}
-			int num2 = 0;
-			num2 = this.tallaRenEngine.joinRoom("RandomRoom", num, 0, string.Empty);
-			if (num2 != 0)
+			if (this.tallaRenEngine.joinRoom("RandomRoom", fieldId, 0, string.Empty) != 0)
 			{
 				Debug.LogError("tallaRenEngine.joinRoom is error");
 			}
@@ -383,9 +376,7 @@ public class TallaRenMgr : MonoBehaviour
 		HeroInfo hero = DataHero.GetHero(HeroAgent.ID);
 		JsonData jsonData = new JsonData();
 		jsonData["type"] = 5;
-		jsonData["heroId"] = (int)HeroAgent.ID;
-		JsonData reference = jsonData;
-		string propertyName = "evolve";
+		jsonData["heroId"] = HeroAgent.ID;
 		int value;
 		if (hero.level < 25)
 		{
@@ -395,7 +386,7 @@ public class TallaRenMgr : MonoBehaviour
 		{
 			value = 1;
 		}
-		reference[propertyName] = value;
+		jsonData["evolve"] = value;
 		string msg = jsonData.ToJson();
 		TallaRenMgr.instance.SendEvent(msg);
 		if (this.matchFinishCallback != null)
@@ -523,8 +514,8 @@ public class TallaRenMgr : MonoBehaviour
 	{
 		TallaRenMgr.Log("<<Rece>> " + msg);
 		JsonData jsonData = JsonMapper.ToObject(msg);
-		int num = int.Parse(jsonData["type"].ToString());
-		switch (num)
+		int type = int.Parse(jsonData["type"].ToString());
+		switch (type)
 		{
 		case 1:
 			this.p2.score = int.Parse(jsonData["grade"].ToString());
@@ -597,9 +588,9 @@ public class TallaRenMgr : MonoBehaviour
 	{
 		JsonData jsonData = new JsonData();
 		jsonData["type"] = 8;
-		jsonData["x"] = (double)PVPController.Instance.controlPlayer.gameObject.transform.position.x;
-		jsonData["y"] = (double)PVPController.Instance.controlPlayer.gameObject.transform.position.y;
-		jsonData["z"] = (double)PVPController.Instance.controlPlayer.gameObject.transform.position.z;
+		jsonData["x"] = PVPController.Instance.controlPlayer.gameObject.transform.position.x;
+		jsonData["y"] = PVPController.Instance.controlPlayer.gameObject.transform.position.y;
+		jsonData["z"] = PVPController.Instance.controlPlayer.gameObject.transform.position.z;
 		string msg = jsonData.ToJson();
 		this.SendEvent(msg);
 	}
@@ -699,14 +690,13 @@ public class TallaRenMgr : MonoBehaviour
 		{
 			Debug.LogError(result);
 			JsonData jsonData = JsonMapper.ToObject(result);
-			JsonData jsonData2 = jsonData["data"];
-			JsonData jsonData3 = jsonData2["products"];
-			foreach (JsonData jsonData4 in jsonData3)
+			JsonData data = jsonData["data"];
+			JsonData products = data["products"];
+			foreach (JsonData product in products)
 			{
-				if (jsonData4["productName"].ToString() == productName)
+				if (product["productName"].ToString() == productName)
 				{
-					int obj = int.Parse(jsonData4["count"].ToString());
-					callback.Invoke(obj);
+					callback.Invoke(int.Parse(product["count"].ToString()));
 				}
 			}
 		});
@@ -718,13 +708,13 @@ public class TallaRenMgr : MonoBehaviour
 		{
 			Debug.LogError(result);
 			JsonData jsonData = JsonMapper.ToObject(result);
-			JsonData jsonData2 = jsonData["data"];
-			JsonData jsonData3 = jsonData2["products"];
-			foreach (JsonData jsonData4 in jsonData3)
+			JsonData data = jsonData["data"];
+			JsonData products = data["products"];
+			foreach (JsonData product in products)
 			{
-				if (jsonData4["productName"].ToString() == productName)
+				if (product["productName"].ToString() == productName)
 				{
-					callback.Invoke(int.Parse(jsonData4["productID"].ToString()));
+					callback.Invoke(int.Parse(product["productID"].ToString()));
 				}
 			}
 		});
@@ -773,16 +763,16 @@ public class TallaRenMgr : MonoBehaviour
 			JsonData jsonData = JsonMapper.ToObject(response);
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
-			JsonData jsonData2 = JsonMapper.ToObject(text);
-			JsonData jsonData3 = jsonData2["data"];
-			JsonData jsonData4 = jsonData3["rank_list"];
-			foreach (JsonData jsonData5 in jsonData4)
+			JsonData message = JsonMapper.ToObject(text);
+			JsonData data = message["data"];
+			JsonData rankList = data["rank_list"];
+			foreach (JsonData entry in rankList)
 			{
 				TallaRenMgr.RankItem item = default(TallaRenMgr.RankItem);
-				item.Rank = int.Parse(jsonData5["rank"].ToString());
-				item.Location = jsonData5["position"].ToString();
-				item.UserName = WWW.UnEscapeURL(jsonData5["nickname"].ToString(), Encoding.GetEncoding("utf-8"));
-				item.Value = int.Parse(jsonData5["value"].ToString());
+				item.Rank = int.Parse(entry["rank"].ToString());
+				item.Location = entry["position"].ToString();
+				item.UserName = WWW.UnEscapeURL(entry["nickname"].ToString(), Encoding.GetEncoding("utf-8"));
+				item.Value = int.Parse(entry["value"].ToString());
 				this.rankItemList.Add(item);
 			}
 			this.rankItemList.Sort((TallaRenMgr.RankItem x, TallaRenMgr.RankItem y) => x.Rank - y.Rank);
@@ -796,19 +786,19 @@ public class TallaRenMgr : MonoBehaviour
 		{
 			Debug.LogError(result);
 			JsonData jsonData = JsonMapper.ToObject(result);
-			JsonData jsonData2 = jsonData["data"];
-			JsonData jsonData3 = jsonData2["ranks"];
-			foreach (JsonData jsonData4 in jsonData3)
+			JsonData data = jsonData["data"];
+			JsonData ranks = data["ranks"];
+			foreach (JsonData rank in ranks)
 			{
-				if (jsonData4["name"].ToString() == rankName)
+				if (rank["name"].ToString() == rankName)
 				{
-					foreach (JsonData jsonData5 in jsonData4["rankList"])
+					foreach (JsonData entry in rank["rankList"])
 					{
 						TallaRenMgr.RankItem item = default(TallaRenMgr.RankItem);
-						item.Rank = int.Parse(jsonData5["rank"].ToString());
-						item.Location = jsonData5["location"].ToString();
-						item.UserName = WWW.UnEscapeURL(jsonData5["userName"].ToString(), Encoding.GetEncoding("utf-8"));
-						item.Value = int.Parse(jsonData5["value"].ToString());
+						item.Rank = int.Parse(entry["rank"].ToString());
+						item.Location = entry["location"].ToString();
+						item.UserName = WWW.UnEscapeURL(entry["userName"].ToString(), Encoding.GetEncoding("utf-8"));
+						item.Value = int.Parse(entry["value"].ToString());
 						this.rankItemList.Add(item);
 					}
 					break;
@@ -856,11 +846,11 @@ public class TallaRenMgr : MonoBehaviour
 			JsonData jsonData = JsonMapper.ToObject(response);
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
-			JsonData jsonData2 = JsonMapper.ToObject(text);
-			JsonData jsonData3 = jsonData2["data"];
-			int num = int.Parse(jsonData3["status"].ToString());
-			this.raceData.status = num;
-			if (num == 5)
+			JsonData message = JsonMapper.ToObject(text);
+			JsonData data = message["data"];
+			int status = int.Parse(data["status"].ToString());
+			this.raceData.status = status;
+			if (status == 5)
 			{
 				this.GetAwardStatus();
 			}
@@ -875,10 +865,10 @@ public class TallaRenMgr : MonoBehaviour
 			JsonData jsonData = JsonMapper.ToObject(response);
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
-			JsonData jsonData2 = JsonMapper.ToObject(text);
-			JsonData jsonData3 = jsonData2["data"];
-			int num = int.Parse(jsonData3["is_received"].ToString());
-			if (num == 0)
+			JsonData message = JsonMapper.ToObject(text);
+			JsonData data = message["data"];
+			int isReceived = int.Parse(data["is_received"].ToString());
+			if (isReceived == 0)
 			{
 				this.GetAward();
 			}
@@ -894,21 +884,21 @@ public class TallaRenMgr : MonoBehaviour
 			string input = jsonData["Message"].ToString();
 			string text = TallaRenHttp.Base64ToString(input);
 			Debug.LogError(text);
-			JsonData jsonData2 = JsonMapper.ToObject(text);
-			JsonData jsonData3 = jsonData2["data"];
-			string text2 = jsonData3["errno"].ToString();
-			if (text2 == "200")
+			JsonData message = JsonMapper.ToObject(text);
+			JsonData data = message["data"];
+			string errno = data["errno"].ToString();
+			if (errno == "200")
 			{
-				List<TallaRenMgr.RaceData.RaceReward> list = new List<TallaRenMgr.RaceData.RaceReward>();
-				foreach (JsonData jsonData4 in jsonData3["reward"])
+				List<TallaRenMgr.RaceData.RaceReward> rewards = new List<TallaRenMgr.RaceData.RaceReward>();
+				foreach (JsonData reward in data["reward"])
 				{
 					TallaRenMgr.RaceData.RaceReward raceReward = new TallaRenMgr.RaceData.RaceReward();
-					raceReward.elementID = int.Parse(jsonData4["elementID"].ToString());
-					raceReward.elementName = jsonData4["elementName"].ToString();
-					raceReward.count = int.Parse(jsonData4["count"].ToString());
-					list.Add(raceReward);
+					raceReward.elementID = int.Parse(reward["elementID"].ToString());
+					raceReward.elementName = reward["elementName"].ToString();
+					raceReward.count = int.Parse(reward["count"].ToString());
+					rewards.Add(raceReward);
 				}
-				this.AwardProp(list);
+				this.AwardProp(rewards);
 			}
 		});
 	}
@@ -920,92 +910,92 @@ public class TallaRenMgr : MonoBehaviour
 		{
 			Debug.LogError("请求成功：" + response + "请求失败：" + errorResponse);
 			JsonData jsonData = JsonMapper.ToObject(response);
-			JsonData jsonData2 = jsonData["data"];
-			JsonData data = jsonData2[0];
+			JsonData races = jsonData["data"];
+			JsonData data = races[0];
 			this.raceData.startTime = data["startTime"].ToString();
 			this.raceData.endTime = data["endTime"].ToString();
 			this.raceData.raceFieldId = int.Parse(data["raceFieldId"].ToString());
 			this.raceData.raceID = int.Parse(data["raceID"].ToString());
 			this.raceData.raceType = int.Parse(data["raceType"].ToString());
-			JsonData jsonData3 = data["raceRewards"];
-			foreach (JsonData jsonData4 in jsonData3)
+			JsonData raceRewards = data["raceRewards"];
+			foreach (JsonData reward in raceRewards)
 			{
 				TallaRenMgr.RaceData.RaceReward raceReward = new TallaRenMgr.RaceData.RaceReward();
-				raceReward.elementID = int.Parse(jsonData4["elementID"].ToString());
-				raceReward.elementName = jsonData4["elementName"].ToString();
-				raceReward.count = int.Parse(jsonData4["count"].ToString());
+				raceReward.elementID = int.Parse(reward["elementID"].ToString());
+				raceReward.elementName = reward["elementName"].ToString();
+				raceReward.count = int.Parse(reward["count"].ToString());
 				this.raceData.raceRewards.Add(raceReward);
 			}
-			JsonData jsonData5 = data["raceSchedule"];
-			JsonData jsonData6 = jsonData5[0];
-			this.raceData.raceSchedule.beginTime = jsonData6["beginTime"].ToString();
-			this.raceData.raceSchedule.finishTime = jsonData6["finishTime"].ToString();
+			JsonData raceSchedule = data["raceSchedule"];
+			JsonData schedule = raceSchedule[0];
+			this.raceData.raceSchedule.beginTime = schedule["beginTime"].ToString();
+			this.raceData.raceSchedule.finishTime = schedule["finishTime"].ToString();
 			this.GetPointTimeStatus();
 		});
 	}
 
 	public void AwardProp(List<TallaRenMgr.RaceData.RaceReward> raceRewards)
 	{
-		List<Prop> list = new List<Prop>();
-		List<int> list2 = new List<int>();
+		List<Prop> props = new List<Prop>();
+		List<int> roleIds = new List<int>();
 		for (int i = 0; i < raceRewards.Count; i++)
 		{
 			string elementName = raceRewards[i].elementName;
 			switch (elementName)
 			{
 			case "金币":
-				list.Add(new Prop(0, raceRewards[i].elementName, raceRewards[i].count));
+				props.Add(new Prop(0, raceRewards[i].elementName, raceRewards[i].count));
 				break;
 			case "钻石":
-				list.Add(new Prop(1, raceRewards[i].elementName, raceRewards[i].count));
+				props.Add(new Prop(1, raceRewards[i].elementName, raceRewards[i].count));
 				break;
 			case "召唤机甲":
-				list.Add(new Prop(204, raceRewards[i].elementName, raceRewards[i].count));
+				props.Add(new Prop(204, raceRewards[i].elementName, raceRewards[i].count));
 				break;
 			case "大招":
-				list.Add(new Prop(302, raceRewards[i].elementName, raceRewards[i].count));
+				props.Add(new Prop(302, raceRewards[i].elementName, raceRewards[i].count));
 				break;
 			case "磁铁":
-				list.Add(new Prop(203, raceRewards[i].elementName, raceRewards[i].count));
+				props.Add(new Prop(203, raceRewards[i].elementName, raceRewards[i].count));
 				break;
 			case "血瓶":
-				list.Add(new Prop(300, raceRewards[i].elementName, raceRewards[i].count));
+				props.Add(new Prop(300, raceRewards[i].elementName, raceRewards[i].count));
 				break;
 			default:
 				switch (elementName)
 				{
 				case "朱古丽":
-					list2.Add(1);
+					roleIds.Add(1);
 					break;
 				case "莱迪":
-					list2.Add(2);
+					roleIds.Add(2);
 					break;
 				case "寒峰":
-					list2.Add(3);
+					roleIds.Add(3);
 					break;
 				case "蓝波":
-					list2.Add(4);
+					roleIds.Add(4);
 					break;
 				}
 				break;
 			}
 		}
-		foreach (Prop prop in list)
+		foreach (Prop prop in props)
 		{
 			DataProp.GetAeward(prop);
 		}
-		foreach (int roleID in list2)
+		foreach (int roleID in roleIds)
 		{
 			DataHero.SetHeroOwn(roleID);
 		}
-		if (list2.Count > 0)
+		if (roleIds.Count > 0)
 		{
-			ViewAward.OpenRole("DDXZ.And.V1.Role" + list2[0], list.ToArray(), null);
+			ViewAward.OpenRole("DDXZ.And.V1.Role" + roleIds[0], props.ToArray(), null);
 		}
 		else
 		{
 			Debug.LogError("AAA");
-			ViewAward.Open("赛事奖励", list.ToArray(), (UnityAction)null);
+			ViewAward.Open("赛事奖励", props.ToArray(), null);
 		}
 	}
 }
