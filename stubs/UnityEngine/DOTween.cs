@@ -268,33 +268,33 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        internal static float[] A(Vector3 v) => new[] { v.x, v.y, v.z };
-        internal static Vector3 V(float[] a) => new Vector3(a[0], a[1], a[2]);
+        internal static float[] ToFloats(Vector3 v) => new[] { v.x, v.y, v.z };
+        internal static Vector3 ToVector3(float[] a) => new Vector3(a[0], a[1], a[2]);
         static readonly System.Random shake = new System.Random(1);
 
-        static Tweener V3(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration) =>
-            DOTween.Make(target, duration, () => A(get()), v => set(V(v)), A(end));
-        static Tweener F1(object target, Func<float> get, Action<float> set, float end, float duration) =>
+        static Tweener TweenVector3(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration) =>
+            DOTween.Make(target, duration, () => ToFloats(get()), v => set(ToVector3(v)), ToFloats(end));
+        static Tweener TweenFloat(object target, Func<float> get, Action<float> set, float end, float duration) =>
             DOTween.Make(target, duration, () => new[] { get() }, v => set(v[0]), new[] { end });
 
         public static Tweener DOMove(this Transform t, Vector3 end, float duration, bool snapping = false) =>
-            V3(t, () => t.position, v => t.position = v, end, duration);
+            TweenVector3(t, () => t.position, v => t.position = v, end, duration);
         public static Tweener DOMoveX(this Transform t, float end, float duration, bool snapping = false) =>
-            F1(t, () => t.position.x, x => { Vector3 p = t.position; p.x = x; t.position = p; }, end, duration);
+            TweenFloat(t, () => t.position.x, x => { Vector3 p = t.position; p.x = x; t.position = p; }, end, duration);
         public static Tweener DOMoveY(this Transform t, float end, float duration, bool snapping = false) =>
-            F1(t, () => t.position.y, y => { Vector3 p = t.position; p.y = y; t.position = p; }, end, duration);
+            TweenFloat(t, () => t.position.y, y => { Vector3 p = t.position; p.y = y; t.position = p; }, end, duration);
         public static Tweener DOMoveZ(this Transform t, float end, float duration, bool snapping = false) =>
-            F1(t, () => t.position.z, z => { Vector3 p = t.position; p.z = z; t.position = p; }, end, duration);
+            TweenFloat(t, () => t.position.z, z => { Vector3 p = t.position; p.z = z; t.position = p; }, end, duration);
         public static Tweener DOLocalMoveY(this Transform t, float end, float duration, bool snapping = false) =>
-            F1(t, () => t.localPosition.y, y => { Vector3 p = t.localPosition; p.y = y; t.localPosition = p; }, end, duration);
+            TweenFloat(t, () => t.localPosition.y, y => { Vector3 p = t.localPosition; p.y = y; t.localPosition = p; }, end, duration);
         public static Tweener DOScale(this Transform t, Vector3 end, float duration) =>
-            V3(t, () => t.localScale, v => t.localScale = v, end, duration);
+            TweenVector3(t, () => t.localScale, v => t.localScale = v, end, duration);
         public static Tweener DOScale(this Transform t, float end, float duration) => t.DOScale(new Vector3(end, end, end), duration);
 
         static Tweener Rotate(Transform t, bool local, Vector3 end, float duration, RotateMode mode)
         {
-            Tweener tw = local ? V3(t, () => t.localEulerAngles, v => t.localEulerAngles = v, end, duration)
-                               : V3(t, () => t.eulerAngles, v => t.eulerAngles = v, end, duration);
+            Tweener tw = local ? TweenVector3(t, () => t.localEulerAngles, v => t.localEulerAngles = v, end, duration)
+                               : TweenVector3(t, () => t.eulerAngles, v => t.eulerAngles = v, end, duration);
             tw.wrapAngles = mode == RotateMode.Fast;
             tw.relative = mode == RotateMode.LocalAxisAdd || mode == RotateMode.WorldAxisAdd;
             return tw;
@@ -307,7 +307,7 @@ namespace DG.Tweening
         // Punch: swings around the start value and settles back on it.
         public static Tweener DOPunchScale(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
         {
-            Tweener tw = V3(t, () => t.localScale, v => t.localScale = v, Vector3.zero, duration);
+            Tweener tw = TweenVector3(t, () => t.localScale, v => t.localScale = v, Vector3.zero, duration);
             tw.offset = (x, i) => punch[i] * (float)Math.Sin(x * Math.PI * Math.Max(vibrato, 1)) * (1 - x);
             tw.ease = Ease.Linear;
             return tw;
@@ -315,7 +315,7 @@ namespace DG.Tweening
         // Shake: random offsets that fade out, back at the start value at the end.
         public static Tweener DOShakePosition(this Transform t, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true)
         {
-            Tweener tw = V3(t, () => t.localPosition, v => t.localPosition = v, Vector3.zero, duration);
+            Tweener tw = TweenVector3(t, () => t.localPosition, v => t.localPosition = v, Vector3.zero, duration);
             tw.offset = (x, i) => x >= 1 ? 0 : (float)(shake.NextDouble() * 2 - 1) * strength * (fadeOut ? 1 - x : 1);
             tw.ease = Ease.Linear;
             return tw;
@@ -324,14 +324,14 @@ namespace DG.Tweening
             c.transform.DOShakePosition(duration, strength, vibrato, randomness, false, fadeOut).SetTarget(c);
 
         public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false) =>
-            V3(t, () => t.anchoredPosition, v => t.anchoredPosition = v, end, duration);
+            TweenVector3(t, () => t.anchoredPosition, v => t.anchoredPosition = v, end, duration);
         public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration, bool snapping = false) =>
-            F1(t, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y), end, duration);
+            TweenFloat(t, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y), end, duration);
         public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration, bool snapping = false) =>
-            F1(t, () => t.anchoredPosition.y, y => t.anchoredPosition = new Vector2(t.anchoredPosition.x, y), end, duration);
+            TweenFloat(t, () => t.anchoredPosition.y, y => t.anchoredPosition = new Vector2(t.anchoredPosition.x, y), end, duration);
 
         public static Tweener DOFade(this Graphic g, float end, float duration) =>
-            F1(g, () => g.color.a, a => { Color c = g.color; c.a = a; g.color = c; }, end, duration);
+            TweenFloat(g, () => g.color.a, a => { Color c = g.color; c.a = a; g.color = c; }, end, duration);
 
         public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
     }

@@ -112,7 +112,7 @@ namespace UnityEngine
             Collect(transform, includeInactive, l);
             return l.ToArray();
         }
-        // The object called on is searched even when inactive (the first commit relies on it);
+        // The object called on is searched even when inactive (the game's scripts rely on it);
         // below it, inactive objects are skipped unless includeInactive.
         static void Collect<T>(Transform t, bool inactive, List<T> l)
         {

@@ -129,9 +129,8 @@ namespace UnityEngine
                 if (semi < 0) { value = rest.Trim(); rest = ""; }
                 else { value = rest.Substring(0, semi).Trim(); rest = rest.Substring(semi + 1).Trim(); }
                 if (ft == typeof(string)) value = value.Replace("\\n", "\n");
-                Component comp = c;
                 if (value.StartsWith("@") || (value.Contains("@") && (ft.IsArray || ft.IsGenericType)))
-                    refs.Add(() => Set(comp, m, Convert(value, ft, g.transform.root, where)));
+                    refs.Add(() => Set(c, m, Convert(value, ft, g.transform.root, where)));
                 else Set(c, m, Convert(value, ft, null, where));
             }
         }
@@ -173,11 +172,11 @@ namespace UnityEngine
             if (t == typeof(byte)) return byte.Parse(s, CultureInfo.InvariantCulture);
             if (t == typeof(bool)) return bool.Parse(s);
             if (t.IsEnum) return Enum.Parse(t, s, true);
-            float[] n() => s.Split(',').Select(F).ToArray();
-            if (t == typeof(Vector2)) { var a = n(); return new Vector2(a[0], a[1]); }
-            if (t == typeof(Vector3)) { var a = n(); return new Vector3(a[0], a[1], a.Length > 2 ? a[2] : 0); }
-            if (t == typeof(Color)) { var a = n(); return new Color(a[0], a[1], a[2], a.Length > 3 ? a[3] : 1); }
-            if (t == typeof(Quaternion)) { var a = n(); return Quaternion.Euler(a[0], a[1], a[2]); }
+            float[] Numbers() => s.Split(',').Select(F).ToArray();
+            if (t == typeof(Vector2)) { var a = Numbers(); return new Vector2(a[0], a[1]); }
+            if (t == typeof(Vector3)) { var a = Numbers(); return new Vector3(a[0], a[1], a.Length > 2 ? a[2] : 0); }
+            if (t == typeof(Color)) { var a = Numbers(); return new Color(a[0], a[1], a[2], a.Length > 3 ? a[3] : 1); }
+            if (t == typeof(Quaternion)) { var a = Numbers(); return Quaternion.Euler(a[0], a[1], a[2]); }
             if (t == typeof(Sprite)) return new Sprite { name = s };
             if (t == typeof(AudioClip)) return new AudioClip { name = s };
             if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(2, 2) { name = s };

@@ -46,7 +46,7 @@ public class DataTests : GameTest
     }
 
     [Fact]
-    public void Job12_Hero_OwnUpgradeCostsStats_SaveSurvivesReload()
+    public void Hero_OwnUpgradeCostsStats_SaveSurvivesReload()
     {
         Action restore = KeepHeroes();
         int id = Heroes.Count - 1;
@@ -162,7 +162,7 @@ public class DataTests : GameTest
     }
 
     [Fact]
-    public void Job13_Level_StarsLockForwardBoxes_SurviveReload()
+    public void Level_StarsLockForwardBoxes_SurviveReload()
     {
         Action restore = KeepLevels(false), restoreHard = KeepLevels(true);
         try

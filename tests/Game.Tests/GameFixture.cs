@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Boots the game once per test run, as stubs/Player.cs does: a fresh save folder, GameMain, then
+/// Boots the game once per test run, as stubs/UnityPlayer.cs does: a fresh save folder, GameMain, then
 /// the frame loop until the home screen is up. The data Init methods run only once, so every test
 /// class shares this one game and each test starts and ends on the home screen.
 /// </summary>

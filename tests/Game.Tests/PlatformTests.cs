@@ -103,7 +103,7 @@ public class PlatformTests : GameTest
             Mgr.JoinRoom(() => joined++);
             Wait(0.2f);
             Assert.True(Mgr.isHost && Mgr.p1.isEnterRoom && Mgr.p1.isReady);
-            Sdk("{'action':'roomPeerJoinNotify','objPeerJoin':{'userID':99,'name':'对手','avatar':'','isRobot':false}}");
+            Sdk("{'action':'roomPeerJoinNotify','objPeerJoin':{'userID':" + P2 + ",'name':'对手','avatar':'','isRobot':false}}");
             Assert.Equal((1, true, "对手"), (joined, Mgr.p2.isEnterRoom, Mgr.p2.nickName));
             Sdk("{'action':'gamePeerActionNotify','tRsp':{'status':0}}");
             Assert.True(Mgr.p2.isReady);
@@ -119,14 +119,14 @@ public class PlatformTests : GameTest
             Assert.False(Mgr.p2.isLoaded);
             Assert.True(Mgr.p2.isEnterRoom);
 
-            Sdk("{'action':'busiScoresNotify','tRsp':[{'userID':" + Mgr.p1.userId + ",'score':{'extend_num':3,'extend':[7,1,2]}},{'userID':99,'score':{'extend_num':1,'extend':[9]}}]}");
+            Sdk("{'action':'busiScoresNotify','tRsp':[{'userID':" + Mgr.p1.userId + ",'score':{'extend_num':3,'extend':[7,1,2]}},{'userID':" + P2 + ",'score':{'extend_num':1,'extend':[9]}}]}");
             Assert.Equal((7, 0), (Mgr.p1.score, Mgr.p2.score));
 
             Mgr.expectedState = TallaRenMgr.ExpectedState.Connected;
             Sdk("{'action':'errorResponse','sError':'relogin'}");
             Assert.Equal(TallaRenMgr.ExpectedState.None, Mgr.expectedState);
 
-            Sdk("{'action':'roomPeerLeaveNotify','tRsp':{'userID':99}}");
+            Sdk("{'action':'roomPeerLeaveNotify','tRsp':{'userID':" + P2 + "}}");
             Assert.False(Mgr.p2.isEnterRoom);
             Mgr.LeaveRoom();
             Wait(0.1f);

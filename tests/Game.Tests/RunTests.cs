@@ -100,7 +100,7 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void Job3_Pass_Victory_StarsRewardsProgress() => Run(() =>
+    public void Pass_Victory_StarsRewardsProgress() => Run(() =>
     {
         Levels(0);
         int coin = Player.Coin, phy = Player.Phy;
@@ -127,7 +127,7 @@ public class RunTests : GameTest
     [Theory]
     [InlineData(14, true, 3), InlineData(37, true, 2), InlineData(66, true, 1)]
     [InlineData(57, true, 0), InlineData(14, false, 0)]
-    public void Job4_Hard_TeamRelayVictory_JuneCandies(int seed, bool june, int candies)
+    public void Hard_TeamRelayVictory_JuneCandies(int seed, bool june, int candies)
     {
         int candy = DataHelper.LoadInt("CandyNum");
         bool wasJune = NetTimeUtil.isJuneDay;
@@ -227,7 +227,7 @@ public class RunTests : GameTest
     });
 
     [Fact]
-    public void Job5_Classic_RunResult() => Run(() =>
+    public void Classic_RunResult() => Run(() =>
     {
         PVPWonAtOnce();
         Levels(4);
@@ -276,7 +276,7 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void Job6_PVP_RankMatchRunSkillResult() => Run(() =>
+    public void PVP_RankMatchRunSkillResult() => Run(() =>
     {
         int phy = Player.Phy, coin = Player.Coin;
         StartPVP(true);
@@ -361,7 +361,7 @@ public class RunTests : GameTest
     });
 
     [Fact]
-    public void Job7_Hud_Pause_PowerUps_Hp_Restart_Quit() => Run(() =>
+    public void Hud_Pause_PowerUps_Hp_Restart_Quit() => Run(() =>
     {
         Levels(0);
         StartLevel(0);
@@ -465,7 +465,7 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void Job8_Legendary_CoinAndPaidUpgrades()
+    public void Legendary_CoinAndPaidUpgrades()
     {
         var p = DataPowerUp.GetPowerUp(203);
         var item = DataShop.GetShopItem("DDXZ.And.V1.FullProp1");

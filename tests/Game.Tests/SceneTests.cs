@@ -70,7 +70,7 @@ public class SceneTests : GameTest
     static void RestoreStock(int id, int num) => DataPowerUp.ModifyNum(id, num - DataPowerUp.GetPowerUp(id).num);
 
     [Fact]
-    public void Job15_Recorder_RecordsKeysAndTap_SavesReadsBack_ReplaysInANewRun()
+    public void Recorder_RecordsKeysAndTap_SavesReadsBack_ReplaysInANewRun()
     {
         ResetRecorder();
         try
@@ -146,7 +146,7 @@ public class SceneTests : GameTest
 
     // One obstacle per reaction: jump (obs_103), turn (obs_100), roll (obs_102).
     [Theory, InlineData("obs_103"), InlineData("obs_100"), InlineData("obs_102")]
-    public void Job16_Autopilot_GetsPastARecognisedObstacleUnhurt(string obstacle)
+    public void Autopilot_GetsPastARecognisedObstacleUnhurt(string obstacle)
     {
         InRun(() =>
         {
@@ -161,7 +161,7 @@ public class SceneTests : GameTest
     }
 
     [Fact]
-    public void Job18_SceneUnits_EvolveKnocksAwayAndResets_CameraFollowsAndShakes_CarsRocketsAnimations()
+    public void SceneUnits_EvolveKnocksAwayAndResets_CameraFollowsAndShakes_CarsRocketsAnimations()
     {
         int mecha = DataPowerUp.GetPowerUp(204).num, level = GameAttribute.CurLevelID;
         Animator role = GameObject.Find("Environment").transform.GetChild(0).Find("menu/role").GetComponent<Animator>();
